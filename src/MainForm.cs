@@ -1,0 +1,828 @@
+using System;
+using System.Drawing;
+using System.Runtime.CompilerServices;
+using System.Runtime.InteropServices;
+using System.Threading;
+using System.Windows.Forms;
+using AxiPlotLibrary;
+using DevComponents.DotNetBar;
+using DevComponents.DotNetBar.Controls;
+using DevComponents.Editors;
+using General;
+using General.DGVColorPicker;
+using S = General.Local;
+using C = General.Convert;
+using G = RENRITIA.Const;
+using ATSCPI;
+using System.IO;
+ 
+namespace RENRITIA
+{
+	public partial class MainForm : OfficeForm
+	{
+		private double g_fLastOATime;
+
+		private string g_sFilePath;
+
+		private string g_sAuxFile;
+
+		private FileStream g_fsWriteCSV;
+
+		private FileStream g_fsWriteAuxCSV;
+
+		private DataBuffer[] g_tBuffer;
+
+		private StyleManager styleManager;
+
+		private DotNetBarManager dotNetBarManager1;
+
+		private DockSite dockSite4;
+
+		private DockSite dockSite1;
+
+		private DockSite dockSite2;
+
+		private DockSite dockSite3;
+
+		private DockSite dockSite5;
+
+		private DockSite dockSite6;
+
+		private DockSite dockSite7;
+
+		private DockSite dockSite8;
+
+		private RibbonControl ribbonTop;
+
+		private RibbonPanel ribbonPanel1;
+
+		private RibbonPanel ribbonPanel2;
+
+		private RibbonTabItem rtiFile;
+
+		private RibbonTabItem rtiComSet;
+
+		private RibbonBar rbFilePath;
+
+		private RibbonPanel ribbonPanel3;
+
+		private RibbonTabItem rtiSetup;
+
+		private RibbonBar rbComPort;
+
+		private RibbonPanel ribbonPanel4;
+
+		private RibbonTabItem rtiSystem;
+
+		private ComboBoxItem cbiPorts;
+
+		private ComboItem comboItem3;
+
+		private ButtonItem btnScan;
+
+		private RibbonBar rbUnit;
+
+		private LabelItem labelItem4;
+
+		private ComboBoxItem cbiUnit;
+
+		private RibbonBar rbModel;
+
+		private LabelItem labelItem3;
+
+		private ComboBoxItem cbiType;
+
+		private RibbonBar ribbonBar7;
+
+		private ComboItem comboItem2;
+
+		private ComboItem comboItem1;
+
+		private ComboBoxItem cbiBaud;
+
+		private RibbonBar rbBaud;
+
+		private ButtonItem btnReConnect;
+
+		private RibbonPanel rbpnlMain;
+
+		private RibbonBar rbRate;
+
+		private ComboBoxItem cbiRate;
+
+		private RibbonTabItem rtiMeas;
+
+		private ComboBoxItem cbiLineStyle;
+
+		private RibbonBar rbLineStyle;
+
+		private ExpandablePanel PanelRight;
+
+		private ExpandablePanel PanelBottom;
+
+		private DataGridViewX dgvLoger;
+
+		private AxiPlotX iPlot;
+
+		private Bar barBottom;
+
+		private LabelItem lblTip;
+
+		private LabelItem lblSta;
+
+		private LabelItem lblChs;
+
+		private ButtonItem biSkin;
+
+		private ComboBoxItem cbiSkins;
+
+		private RangeSlider rangeSlider1;
+
+		private LabelItem lblModel;
+
+		private LabelItem lblTime;
+
+		private System.Windows.Forms.Timer timerSys;
+
+		private DataGridViewTextBoxColumn dataGridViewTextBoxColumn1;
+
+		private DataGridViewTextBoxColumn dataGridViewTextBoxColumn2;
+
+		private DataGridViewTextBoxColumn dataGridViewTextBoxColumn3;
+
+		private DataGridViewTextBoxColumn dataGridViewTextBoxColumn4;
+
+		private DataGridViewX gridResult;
+
+		private DataGridViewColourPickerColumn dataGridViewColourPickerColumn;
+
+		private DataGridViewColourPickerColumn dataGridViewColourPickerColumn1;
+
+		private DataGridViewLabelXColumn Result;
+
+		private DataGridViewColourPickerColumn Column3;
+
+		private DataGridViewCheckBoxXColumn ch;
+
+		private LabelItem lblType_Unit;
+
+		private RibbonBar rbFileName;
+
+		private TextBoxItem txtPreffix;
+
+		private LabelItem labelItem1;
+
+		private ComboBoxItem cbiSuffix;
+
+		private LabelItem lblSuffix;
+
+		private LabelItem lblPath;
+
+		private ButtonItem btnFolder;
+
+		private ButtonItem btnPrefix;
+
+		private ButtonItem biModifyFileName;
+
+		private System.Windows.Forms.Timer timerTipOff;
+
+		private System.Windows.Forms.Timer tmUpdateGrid;
+
+		private System.Windows.Forms.Timer timer1;
+
+		private System.Windows.Forms.Timer timerCheckCom;
+
+		private RibbonBar rbLineWidth;
+
+		private ComboBoxItem cbiTraceWidth;
+
+		private ComboBoxItem cbiXTime;
+
+		private RibbonBar rbXaxe;
+
+		private System.Windows.Forms.Timer timerCloseFile;
+
+		private RibbonPanel ribbonPanel5;
+
+		private RibbonTabItem ribbonTabItem1;
+
+		private ComboBoxItem cbiLang;
+
+		private RibbonBar ribbonBar9;
+
+		private ComboItem cbiiiii;
+
+		private ComboBoxItem cbiDiv;
+
+		private RibbonBar rbXdiv;
+
+		private ComboBoxItem cbiUpper;
+
+		private LabelItem lblPlotUpper;
+
+		private ComboBoxItem cbiLower;
+
+		private LabelItem lblPlotLower;
+
+		private RibbonBar rbYdiv;
+
+		private RibbonBar rbStarTime;
+
+		private LabelItem lblStartingTime;
+
+		private RibbonBar rbRunTime;
+
+		private LabelItem lblRunningTime;
+
+		private ButtonItem btnOpenDataPath;
+
+		private RibbonBar rbTrackStyle;
+
+		private ComboBoxItem cbiTrackStyle;
+
+		private ComboItem comboItem4;
+
+		private RibbonBar rbYdiv_V;
+
+		private LabelItem lblPlotLower_V;
+
+		private ComboBoxItem cbiLower_V;
+
+		private LabelItem lblPlotUpper_V;
+
+		private ComboBoxItem cbiUpper_V;
+
+		private RibbonBar rbRev;
+
+		private LabelItem lblRev;
+
+		private LabelItem lblInsVer;
+
+		private DataGridViewLabelXColumn Column6;
+
+		private RibbonBar rbDisplay;
+
+		private ComboBoxItem cbiDisplay;
+
+		private RibbonBar rbFileView;
+
+		private ButtonItem biHistory;
+
+		private RibbonBar rbSplit;
+
+		private ComboBoxItem cbiSplit;
+
+		private ButtonX bxStart;
+
+		public void ScanPorts()
+		{
+			this.cbiPorts.Items.Clear();
+		}
+
+		/// <summary>
+		/// Rebuilds the live reading grid. Channels are laid out column group by column group, and
+		/// each group is split into modules. A module is one header row followed by
+		/// g_nModuleChannels channel rows.
+		/// </summary>
+		private void ResultTable_Init(int nChannels)
+		{
+			this.gridResult.GridColor = Color.DarkGray;
+			this.gridResult.BackgroundColor = Color.Black;
+			this.gridResult.Columns.Clear();
+			this.gridResult.Rows.Clear();
+			// GetModuleColumns also sets m_nGridChannels, so it has to run before m_nGridChannels
+			// is used below.
+			this.m_nDataColumns = this.GetModuleColumns(nChannels);
+			for (int i = 0; i < this.m_nDataColumns; i++)
+			{
+				this.AddDataColumn(i);
+				// Puts a 5-pixel grey separator between column groups, but not after the last
+				// group.
+				if (i < this.m_nDataColumns - 1)
+				{
+					DataGridViewLabelXColumn dataGridViewLabelXColumn = new DataGridViewLabelXColumn();
+					dataGridViewLabelXColumn.Width = 5;
+					dataGridViewLabelXColumn.DefaultCellStyle.BackColor = Color.DarkGray;
+					this.gridResult.Columns.Add(dataGridViewLabelXColumn);
+				}
+			}
+			int num = 0;
+			int num2 = 0;
+			while (num2 < this.gridResult.ColumnCount)
+			{
+				num += this.gridResult.Columns[num2].Width;
+				num2++;
+			}
+			// Widens the right panel to fit every column, plus a 20-pixel margin.
+			this.PanelRight.Width = num + 20;
+			int rowHeight = MainForm.M_nRowHeight;
+			// Channel rows per column group. This is capped at nChannels, so a small instrument
+			// fills only part of one group.
+			int num3;
+			if (nChannels < this.m_nGridChannels)
+			{
+				num3 = nChannels;
+			}
+			else
+			{
+				num3 = this.m_nGridChannels;
+			}
+			// Rows are channels plus one header per module. For example, 20 channels with 10 per
+			// module gives 20 + 2 = 22 rows.
+			int num4 = num3 + num3 / this.g_nModuleChannels;
+			// Rows are shrunk so every row fits the grid height without scrolling. Integer
+			// division can leave a few pixels unused.
+			if (MainForm.M_nRowHeight * num4 > this.gridResult.Height)
+			{
+				rowHeight = this.gridResult.Height / num4;
+			}
+			this.gridResult.RowTemplate.Height = rowHeight;
+			this.gridResult.RowCount = num4;
+			int num5 = 0;
+			while (num5 < this.m_nDataColumns)
+			{
+				int num6 = 0;
+				while (num6 < this.gridResult.RowCount)
+				{
+					if (this.IsModuleHead(num6))
+					{
+						// Module number, counted from 1. With 10 channels per module and 20 per
+						// group, group 1, row 11 gives 1*20/10 + 11/11 + 1 = 4.
+						int num7 = num5 * this.m_nGridChannels / this.g_nModuleChannels + num6 / (this.g_nModuleChannels + 1) + 1;
+						// Labelling of this column stops once the module number passes nChannels /
+						// g_nModuleChannels. That is integer division.
+						if (num7 > nChannels / this.g_nModuleChannels)
+						{
+							break;
+						}
+						DataGridViewLabelXCell dataGridViewLabelXCell = (DataGridViewLabelXCell)RuntimeHelpers.GetObjectValue(this.gridResult["ch" + num5.ToString(), num6]);
+						dataGridViewLabelXCell.Style.BackColor = Color.DimGray;
+						dataGridViewLabelXCell.ToolTipText = "Double-Click to Change Color";
+						DataGridViewLabelXCell dataGridViewLabelXCell2 = (DataGridViewLabelXCell)RuntimeHelpers.GetObjectValue(this.gridResult["name" + num5.ToString(), num6]);
+						dataGridViewLabelXCell2.Style.BackColor = Color.DimGray;
+						dataGridViewLabelXCell2.Value = S.Text("NAME_名称", false);
+						dataGridViewLabelXCell2.Style.Font = new Font("ARIAL", (float)MainForm.M_fNameFontSize, FontStyle.Regular, GraphicsUnit.Pixel);
+						dataGridViewLabelXCell2.Style.ForeColor = Color.White;
+						DataGridViewCheckBoxCell dataGridViewCheckBoxCell = (DataGridViewCheckBoxCell)RuntimeHelpers.GetObjectValue(this.gridResult["en" + num5.ToString(), num6]);
+						dataGridViewCheckBoxCell.Style.BackColor = Color.DimGray;
+						dataGridViewCheckBoxCell.Value = true;
+						DataGridViewLabelXCell dataGridViewLabelXCell3 = (DataGridViewLabelXCell)RuntimeHelpers.GetObjectValue(this.gridResult["type" + num5.ToString(), num6]);
+						dataGridViewLabelXCell3.Style.BackColor = Color.DimGray;
+						dataGridViewLabelXCell3.Value = S.Text("TYPE_型号", false);
+						dataGridViewLabelXCell3.Style.Font = new Font("ARIAL", (float)MainForm.M_fChFontSize, FontStyle.Bold, GraphicsUnit.Pixel);
+						dataGridViewLabelXCell3.Style.ForeColor = Color.White;
+						DataGridViewLabelXCell dataGridViewLabelXCell4 = (DataGridViewLabelXCell)RuntimeHelpers.GetObjectValue(this.gridResult["result" + num5.ToString(), num6]);
+						dataGridViewLabelXCell4.Value = S.Text("MODULE_模块", false) + " " + num7.ToString();
+						dataGridViewLabelXCell4.Style.ForeColor = Color.White;
+						dataGridViewLabelXCell4.Style.BackColor = Color.DimGray;
+						dataGridViewLabelXCell4.Style.Font = new Font("ARIAL", (float)MainForm.M_fResultFontSize, FontStyle.Bold, GraphicsUnit.Pixel);
+					}
+					else
+					{
+						// The number of header rows at or above this row, counting its own
+						// module's header.
+						int num8 = num6 / (this.g_nModuleChannels + 1) + 1;
+						// Channel index, counted from 0. With 10 per module and 20 per group,
+						// group 1, row 12 gives 20 + 12 - 2 = 30, shown as "031".
+						int num9 = num5 * num3 + num6 - num8;
+						if (num9 < nChannels)
+						{
+							DataGridViewLabelXCell dataGridViewLabelXCell5 = (DataGridViewLabelXCell)RuntimeHelpers.GetObjectValue(this.gridResult["ch" + num5.ToString(), num6]);
+							// This text is parsed back into the channel index by the Update...Grid
+							// methods. It must stay a plain 1-based number.
+							dataGridViewLabelXCell5.Value = (num9 + 1).ToString("D3");
+							dataGridViewLabelXCell5.Style.Font = new Font("Arial", (float)MainForm.M_fChFontSize, FontStyle.Bold, GraphicsUnit.Pixel);
+							dataGridViewLabelXCell5.Style.ForeColor = ColorTranslator.FromWin32(this.g_Config.ChannelColor[num9]);
+							dataGridViewLabelXCell5.ToolTipText = S.Text("Double-Click to Change Color_双击修改颜色", false);
+							DataGridViewLabelXCell dataGridViewLabelXCell6 = (DataGridViewLabelXCell)RuntimeHelpers.GetObjectValue(this.gridResult["name" + num5.ToString(), num6]);
+							dataGridViewLabelXCell6.Style.Font = new Font("Arial", (float)MainForm.M_fNameFontSize, FontStyle.Bold, GraphicsUnit.Pixel);
+							dataGridViewLabelXCell6.Style.ForeColor = ColorTranslator.FromWin32(this.g_Config.ChannelColor[num9]);
+							dataGridViewLabelXCell6.Value = this.g_Config.ChannelName[num9].ToString();
+							dataGridViewLabelXCell6.ToolTipText = dataGridViewLabelXCell6.Value.ToString() + "\n" + this.NameToolTip();
+							DataGridViewCheckBoxCell dataGridViewCheckBoxCell2 = (DataGridViewCheckBoxCell)RuntimeHelpers.GetObjectValue(this.gridResult["en" + num5.ToString(), num6]);
+							dataGridViewCheckBoxCell2.Value = this.g_Config.ChannelEnable[num9];
+							DataGridViewLabelXCell dataGridViewLabelXCell7 = (DataGridViewLabelXCell)RuntimeHelpers.GetObjectValue(this.gridResult["type" + num5.ToString(), num6]);
+							dataGridViewLabelXCell7.Style.Font = new Font("ARIAL", (float)MainForm.M_fChFontSize, FontStyle.Bold, GraphicsUnit.Pixel);
+							dataGridViewLabelXCell7.Style.ForeColor = dataGridViewLabelXCell5.Style.ForeColor;
+							// Uses a per-channel type when the port reported a list, and the
+							// single instrument type otherwise.
+							if (this.g_ComPort.s45_ChTypeList.Count > 0)
+							{
+								dataGridViewLabelXCell7.Value = this.g_ComPort.s45_ChTypeList[num9];
+							}
+							else
+							{
+								dataGridViewLabelXCell7.Value = this.g_ComPort.s45_Type;
+							}
+							dataGridViewLabelXCell7.ToolTipText = S.Text("Double-Click to Change Type_双击修改类型", false);
+							DataGridViewLabelXCell dataGridViewLabelXCell8 = (DataGridViewLabelXCell)RuntimeHelpers.GetObjectValue(this.gridResult["result" + num5.ToString(), num6]);
+							dataGridViewLabelXCell8.Style.Font = new Font("ARIAL", (float)MainForm.M_fResultFontSize, FontStyle.Bold, GraphicsUnit.Pixel);
+							dataGridViewLabelXCell8.Value = "";
+							dataGridViewLabelXCell8.Style.Alignment = DataGridViewContentAlignment.MiddleRight;
+							dataGridViewLabelXCell8.Style.ForeColor = dataGridViewLabelXCell5.Style.ForeColor;
+						}
+					}
+					num6++;
+				}
+				num5++;
+			}
+			// After a rebuild, shows the latest stored reading again instead of blank result
+			// cells.
+			if (this.g_nBufferPtr != -1)
+			{
+				this.UpdateResultGrid(this.g_tBuffer[this.g_nBufferPtr].m_fValue);
+			}
+		}
+
+		/// <summary>
+		/// Rebuilds the log table. There are three frozen columns (No, Elapsed, Time), so channel n
+		/// sits at column index n + 2.
+		/// </summary>
+		private void LoggerTable_Init(int channels)
+		{
+			this.dgvLoger.Columns.Clear();
+			this.dgvLoger.Rows.Clear();
+			DataGridViewLabelXColumn dataGridViewLabelXColumn = new DataGridViewLabelXColumn();
+			dataGridViewLabelXColumn.Name = G.dgvLogger_No;
+			dataGridViewLabelXColumn.Text = S.Text("No_记录", false);
+			dataGridViewLabelXColumn.Frozen = true;
+			dataGridViewLabelXColumn.DefaultCellStyle.BackColor = Color.Silver;
+			this.dgvLoger.Columns.Add(dataGridViewLabelXColumn);
+			dataGridViewLabelXColumn = new DataGridViewLabelXColumn();
+			dataGridViewLabelXColumn.Name = G.dgvLogger_ElapsedTime;
+			dataGridViewLabelXColumn.Text = S.Text("Elapsed_运行时间", false);
+			dataGridViewLabelXColumn.AutoSizeMode = DataGridViewAutoSizeColumnMode.AllCells;
+			dataGridViewLabelXColumn.Frozen = true;
+			dataGridViewLabelXColumn.DefaultCellStyle.BackColor = Color.Silver;
+			this.dgvLoger.Columns.Add(dataGridViewLabelXColumn);
+			dataGridViewLabelXColumn = new DataGridViewLabelXColumn();
+			dataGridViewLabelXColumn.Name = G.dgvLogger_DateTime;
+			dataGridViewLabelXColumn.Text = S.Text("Time_日期/时间", false);
+			dataGridViewLabelXColumn.AutoSizeMode = DataGridViewAutoSizeColumnMode.AllCells;
+			dataGridViewLabelXColumn.Frozen = true;
+			// The clock-time column is hidden when nXTime is 2.
+			dataGridViewLabelXColumn.Visible = (this.g_Config.nXTime != 2);
+			dataGridViewLabelXColumn.DefaultCellStyle.BackColor = Color.Silver;
+			this.dgvLoger.Columns.Add(dataGridViewLabelXColumn);
+			int num = 1;
+			while (num <= channels)
+			{
+				dataGridViewLabelXColumn = new DataGridViewLabelXColumn
+				{
+					AutoSizeMode = DataGridViewAutoSizeColumnMode.DisplayedCells
+				};
+				string text = null;
+				if (this.g_ComPort.s45_bVoltage && this.m_sTypeList.Count > 0)
+				{
+					text = "[" + this.m_sTypeList[num - 1] + "]";
+				}
+				// Column names become the channel prefix, the number, and an optional "[type]".
+				// DgvLoger_CellValueNeeded reads the channel back by skipping two characters, so
+				// the prefix must stay two characters long.
+				string text2 = G.dgvLogger_Ch + num.ToString() + text;
+				dataGridViewLabelXColumn.Name = (dataGridViewLabelXColumn.Text = text2);
+				this.dgvLoger.Columns.Add(dataGridViewLabelXColumn);
+				num++;
+			}
+		}
+
+		/// <summary>
+		/// Changes only the header text. The column Name, which value lookup relies on, keeps its
+		/// original form.
+		/// </summary>
+		public void UpdateLoggerTitle(int ch, string sType)
+		{
+			this.dgvLoger.Columns[3 + ch].HeaderText = "CH" + (ch + 1).ToString() + "[" + sType + "]";
+		}
+
+		private void UpdateData(double[] fValueArray)
+		{
+			// A new reading goes into the slot equal to the current row count. The row itself is
+			// added later by TmUpdateGrid_Tick, which keeps the slots and rows in step.
+			this.g_nBufferPtr = this.dgvLoger.Rows.Count;
+			if (this.g_nBufferPtr > G.TOTAL_BUFFER - 1)
+			{
+				this.PrintTip("Memory OF!_内存溢出！", Color.Red, 0);
+			}
+			// The clock time comes from the running-time label text, not from the system clock.
+			this.g_tBuffer[this.g_nBufferPtr].m_fOANow = C.ToOATime(this.lblRunningTime.Text);
+			// The array is stored by reference, so later changes to it by the caller would show up
+			// in the log.
+			this.g_tBuffer[this.g_nBufferPtr].m_fValue = fValueArray;
+			string text = "_[" + System.IO.Path.GetFileName(this.g_sFilePath) + "] @";
+			if (this.CSVFile_WriteLine(fValueArray))
+			{
+				text += this.lblRunningTime.Text;
+				this.PrintTip(text, Color.White, 0);
+			}
+			else
+			{
+				text += "File Error!";
+				this.PrintTip(text, Color.Red, 0);
+			}
+			// Plotting and adding the row are deferred by 100 ms so the CSV write and the tip are
+			// not held up by drawing.
+			this.tmUpdateGrid.Interval = 100;
+			this.tmUpdateGrid.Enabled = true;
+		}
+
+		private void TmUpdateGrid_Tick(object sender, EventArgs e)
+		{
+			// One-shot: the timer switches itself off, so each start gives exactly one plot update
+			// and one new row.
+			this.tmUpdateGrid.Enabled = false;
+			this.Plot_Update(this.g_nChannels, this.g_nBufferPtr);
+			this.dgvLoger.Rows.Add();
+			// Auto-scroll happens only while the log is visible and g_bDgvLoggerChanged is not
+			// set.
+			if (this.PanelBottom.Expanded && !this.g_bDgvLoggerChanged)
+			{
+				this.dgvLoger.FirstDisplayedScrollingRowIndex = this.dgvLoger.RowCount - 1;
+				this.dgvLoger.MultiSelect = false;
+				this.dgvLoger.Rows[this.dgvLoger.RowCount - 1].Selected = true;
+			}
+		}
+
+		/// <summary>
+		/// Formats one reading with the number of decimals that suits its channel range. For
+		/// example, 1.23456 on "1V" gives "1.2346". The type comparisons are case-sensitive.
+		/// </summary>
+		private string FormatResult(int ch, double fValue)
+		{
+			string text = null;
+			if (this.m_sTypeList.Count > 0)
+			{
+				text = this.m_sTypeList[ch];
+			}
+			else
+			{
+				// With no type list there is no range to go by, so one decimal is used for every
+				// reading.
+				return fValue.ToString("f1");
+			}
+			// Readings above 2000 or at or below -1000 are shown as OPEN, whatever the range.
+			if (fValue > 2000.0 || fValue <= -1000.0)
+			{
+				return "OPEN";
+			}
+			else if (string.Compare(text, "10mV", false) == 0)
+			{
+				return fValue.ToString("f3");
+			}
+			else if (string.Compare(text, "100mV", false) == 0)
+			{
+				return fValue.ToString("f2");
+			}
+			else if (string.Compare(text, "1V", false) == 0)
+			{
+				return fValue.ToString("f4");
+			}
+			else if (string.Compare(text, "10V", false) == 0)
+			{
+				return fValue.ToString("f3");
+			}
+			else if (string.Compare(text, "100V", false) == 0)
+			{
+				return fValue.ToString("f2");
+			}
+			return fValue.ToString("f2");
+		}
+
+		private void DgvLoger_CellValueNeeded(object sender, DataGridViewCellValueEventArgs e)
+		{
+			// There is no buffer slot for this row index, so no value is given.
+			if (e.RowIndex == this.dgvLoger.RowCount)
+			{
+				return;
+			}
+			string name = this.dgvLoger.Columns[e.ColumnIndex].Name;
+			if (string.Compare(name, G.dgvLogger_No, false) == 0)
+			{
+				e.Value = e.RowIndex;
+				return;
+			}
+			if (string.Compare(name, G.dgvLogger_ElapsedTime, false) == 0)
+			{
+				// Elapsed time is derived from the row number times the sample rate, not from a
+				// stored time.
+				e.Value = C.ElapsedTime(e.RowIndex * this.g_Config.Rate);
+				return;
+			}
+			if (string.Compare(name, G.dgvLogger_DateTime, false) == 0)
+			{
+				e.Value = C.OATimeToString(this.g_tBuffer[e.RowIndex].m_fOANow);
+				return;
+			}
+			// Gets the channel number from the column Name. For example, "CH12[10mV]" has '[' at
+			// index 4, so Substring(2, 2) gives "12".
+			int num = name.IndexOf('[');
+			int num2;
+			if (num == -1)
+			{
+				num2 = int.Parse(name.Substring(2));
+			}
+			else
+			{
+				num2 = int.Parse(name.Substring(2, num - 2));
+			}
+			// Any failure here, such as a short value array, leaves the cell empty.
+			try
+			{
+				e.Value = this.FormatResult(num2 - 1, this.g_tBuffer[e.RowIndex].m_fValue[num2 - 1]);
+			}
+			catch
+			{
+			}
+		}
+
+		/// <summary>
+		/// Refreshes the type cell of every enabled channel. The text is only rewritten when
+		/// g_bVarType is set.
+		/// </summary>
+		private void UpdateTypeGrid()
+		{
+			for (int i = 0; i < this.m_nDataColumns; i++)
+			{
+				int num = 0;
+				while (num < this.gridResult.RowCount)
+				{
+					if (!this.IsModuleHead(num))
+					{
+						DataGridViewCell dataGridViewCell = this.gridResult["ch" + i.ToString(), num];
+						// Channels are filled column group by column group, so the first empty
+						// channel cell comes after the last channel and the whole scan can end
+						// there.
+						if (dataGridViewCell.Value == null)
+						{
+							return;
+						}
+						int num2 = int.Parse(dataGridViewCell.Value.ToString());
+						num2--;
+						if (num2 < this.g_nChannels && this.g_Config.ChannelEnable[num2])
+						{
+							DataGridViewLabelXCell dataGridViewLabelXCell = (DataGridViewLabelXCell)RuntimeHelpers.GetObjectValue(this.gridResult["type" + i.ToString(), num]);
+							dataGridViewLabelXCell.Style.BackColor = Color.DimGray;
+							if (this.g_bVarType)
+							{
+								dataGridViewLabelXCell.Value = this.g_ComPort.s45_ChTypeList[num2];
+							}
+						}
+					}
+					num++;
+				}
+			}
+		}
+
+		public void UpdateTypeGrid(int channel, string sType)
+		{
+			for (int i = 0; i < this.m_nDataColumns; i++)
+			{
+				int num = 0;
+				while (num < this.gridResult.RowCount)
+				{
+					if (!this.IsModuleHead(num))
+					{
+						DataGridViewCell dataGridViewCell = this.gridResult["ch" + i.ToString(), num];
+						if (dataGridViewCell.Value == null)
+						{
+							return;
+						}
+						int num2 = int.Parse(dataGridViewCell.Value.ToString());
+						num2--;
+						// Only an enabled channel's cell is changed. A disabled channel keeps its
+						// old type text.
+						if (num2 == channel && this.g_Config.ChannelEnable[num2])
+						{
+							DataGridViewLabelXCell dataGridViewLabelXCell = (DataGridViewLabelXCell)RuntimeHelpers.GetObjectValue(this.gridResult["type" + i.ToString(), num]);
+							dataGridViewLabelXCell.Style.BackColor = Color.DimGray;
+							dataGridViewLabelXCell.Value = sType;
+						}
+					}
+					num++;
+				}
+			}
+		}
+
+		private string NameToolTip()
+		{
+			return S.Text("[Double-Click to Change Name]_【双击修改名称】", false);
+		}
+
+		public void UpdateNameGrid(int channel, string sName)
+		{
+			for (int i = 0; i < this.m_nDataColumns; i++)
+			{
+				int num = 0;
+				while (num < this.gridResult.RowCount)
+				{
+					if (!this.IsModuleHead(num))
+					{
+						DataGridViewCell dataGridViewCell = this.gridResult["ch" + i.ToString(), num];
+						if (dataGridViewCell.Value == null)
+						{
+							return;
+						}
+						int num2 = int.Parse(dataGridViewCell.Value.ToString());
+						num2--;
+						// Only an enabled channel's cell is changed. A disabled channel keeps its
+						// old name.
+						if (num2 == channel && this.g_Config.ChannelEnable[num2])
+						{
+							DataGridViewLabelXCell dataGridViewLabelXCell = (DataGridViewLabelXCell)RuntimeHelpers.GetObjectValue(this.gridResult["name" + i.ToString(), num]);
+							dataGridViewLabelXCell.Style.BackColor = Color.DimGray;
+							dataGridViewLabelXCell.Value = sName;
+							dataGridViewLabelXCell.ToolTipText = sName + "\n" + this.NameToolTip();
+						}
+					}
+					num++;
+				}
+			}
+		}
+
+		/// <summary>
+		/// Writes one reading set into the result cells. A cell is marked DimGray when its value
+		/// moved by 1.0 or more since the last update, and Black otherwise.
+		/// </summary>
+		private void UpdateResultGrid(double[] fValueArray)
+		{
+			for (int i = 0; i < this.m_nDataColumns; i++)
+			{
+				int num = 0;
+				while (num < this.gridResult.RowCount)
+				{
+					if (!this.IsModuleHead(num))
+					{
+						DataGridViewCell dataGridViewCell = this.gridResult["ch" + i.ToString(), num];
+						if (dataGridViewCell.Value == null)
+						{
+							return;
+						}
+						int num2 = int.Parse(dataGridViewCell.Value.ToString());
+						num2--;
+						if (num2 < this.g_nChannels && this.g_Config.ChannelEnable[num2])
+						{
+							DataGridViewLabelXCell dataGridViewLabelXCell = (DataGridViewLabelXCell)RuntimeHelpers.GetObjectValue(this.gridResult["result" + i.ToString(), num]);
+							// This check catches readings beyond 2000 in either direction.
+							// FormatResult also returns OPEN for values at or below -1000.
+							if (Math.Abs(fValueArray[num2]) > 2000.0)
+							{
+								dataGridViewLabelXCell.Value = "OPEN";
+							}
+							else
+							{
+								string a = (string)dataGridViewLabelXCell.Value;
+								string text = this.FormatResult(num2, fValueArray[num2]);
+								dataGridViewLabelXCell.Value = text;
+								// There is no comparison on the first fill or after OPEN, because
+								// the previous text is not a number. The channel form is not
+								// updated on that pass either.
+								if (!(string.Compare(a, "", false) == 0 | string.Compare(a, "OPEN", false) == 0))
+								{
+									double num3 = double.Parse(a);
+									double num4 = double.Parse(text);
+									if (Math.Abs(num3 - num4) >= 1.0)
+									{
+										dataGridViewLabelXCell.Style.BackColor = Color.DimGray;
+									}
+									else
+									{
+										dataGridViewLabelXCell.Style.BackColor = Color.Black;
+									}
+									if (this.g_FormChannel[num2] != null)
+									{
+										this.g_FormChannel[num2].lblResult.Text = text;
+									}
+								}
+							}
+						}
+					}
+					num++;
+				}
+			}
+		}
+
+		/// <summary>
+		/// Sets m_nGridChannels to two modules per group when the log panel is expanded, and three
+		/// when it is collapsed. Returns the number of column groups needed.
+		/// </summary>
+		private int GetModuleColumns(int nChCount)
+		{
+			if (this.PanelBottom.Expanded)
+			{
+				this.m_nGridChannels = this.g_nModuleChannels * 2;
+			}
+			else
+			{
+				this.m_nGridChannels = this.g_nModuleChannels * 3;
+			}
+			// This rounds up. For example, 50 channels at 20 per group gives 2 groups plus 1 for
+			// the remainder, so 3.
+			int num = nChCount / this.m_nGridChannels;
+			if (nChCount % this.m_nGridChannels > 0)
+			{
+				num++;
+			}
+			return num;
+		}
+	}
+}
