@@ -2,13 +2,14 @@ using System;
 using System.IO.Ports;
 using System.Drawing;
 using System.Windows.Forms;
-using SplashScreen;
 using DevComponents.Editors;
 using DevComponents.DotNetBar;
 
 using iPlotLibrary;
 using General;
 using ATSCPI;
+using System.Collections.Generic;
+using System.Linq;
 
 namespace RENRITIA
 {
@@ -321,6 +322,164 @@ namespace RENRITIA
 
         private void iPlot_OnClick(object sender, EventArgs e)
         {
+        }
+
+        private void bxStart_Click(object sender, EventArgs e)
+        {
+            if (g_FetchTimer.Enabled)
+            {
+                Stop();
+                return;
+            }
+            if (!g_ComPort.IsOpen)
+            {
+                PrintTip("Error: Offline._错误: 脱机。", Color.Red, 0);
+                return;
+            }
+            // A history file may have replaced the channels; a run goes back to the instrument's.
+            SetInstrument();
+            g_fLastOATime = 0;
+            g_bDgvLoggerChanged = false;
+            g_FetchTimer.Enabled = true;
+            bxStart.Text = General.Local.Text("Stop_停止", 0);
+        }
+
+        private void cbiRate_Click(object sender, EventArgs e)
+        {
+            g_Config.Rate = SelectedID(cbiRate);
+        }
+
+        private void cbiDiv_Click(object sender, EventArgs e)
+        {
+            g_Config.Div = SelectedID(cbiDiv);
+            Plot_SetXAxis();
+        }
+
+        private void cbiLower_Click(object sender, EventArgs e)
+        {
+            Plot_Set();
+        }
+
+        private void cbiUpper_Click(object sender, EventArgs e)
+        {
+            Plot_Set();
+        }
+
+        private void cbiTraceWidth_Click(object sender, EventArgs e)
+        {
+            g_Config.nTraceWidth = SelectedID(cbiTraceWidth);
+            Plot_SetLineWidth(g_Config.nTraceWidth);
+        }
+
+        private void btnFolder_Click(object sender, EventArgs e)
+        {
+            FolderBrowserDialog folderBrowserDialog1 = new FolderBrowserDialog();
+            folderBrowserDialog1.SelectedPath = lblPath.Text;
+            if (folderBrowserDialog1.ShowDialog() == System.Windows.Forms.DialogResult.OK)
+                lblPath.Text = folderBrowserDialog1.SelectedPath;
+        }
+
+        private void btnScan_Click(object sender, EventArgs e)
+        {
+            ScanPorts();
+        }
+
+        private void MainForm_Resize(object sender, EventArgs e)
+        {
+            Plot_Set();
+        }
+
+        private void dgvLoger_Scroll(object sender, ScrollEventArgs e)
+        {
+            // Away from the last rows the log stops following new rows, until it is back there. One
+            // row of slack, since a new row scrolls the log before TmUpdateGrid_Tick follows it.
+            g_bDgvLoggerChanged = dgvLoger.FirstDisplayedScrollingRowIndex + dgvLoger.DisplayedRowCount(false) < dgvLoger.RowCount - 1;
+        }
+
+        /// <summary>
+        /// Shows a tip in the status bar in the current language. After nTimeOff ms (where it is
+        /// above 0) timerTipOff puts Ready back.
+        /// </summary>
+        public void PrintTip(string sText, Color color, int nTimeOff)
+        {
+            lblTip.ForeColor = color;
+            lblTip.Text = General.Local.Text(sText, 0);
+            if (nTimeOff > 0)
+            {
+                timerTipOff.Interval = nTimeOff;
+                timerTipOff.Enabled = true;
+            }
+        }
+
+        private void ErrorBox(string sText, string sCaption)
+        {
+            MessageBox.Show(this, sText, sCaption ?? General.Local.Text("Error_错误", 0), MessageBoxButtons.OK, MessageBoxIcon.Error);
+        }
+
+        /// <summary>
+        /// True at once while the port is open; else opens the selected port at the selected baud
+        /// rate and shows the instrument it finds.
+        /// </summary>
+        private bool InitSerialPort()
+        {
+            if (g_ComPort.IsOpen)
+                return true;
+            if (cbiPorts.Text == "" || !g_ComPort.Open(cbiPorts.Text, SelectedID(cbiBaud)))
+                return false;
+            SetInstrument();
+            return true;
+        }
+
+        /// <summary>
+        /// Takes the instrument's channels, types and unit, shows them in the combos (sending
+        /// nothing back) and the status bar, and builds the grids and the chart for them.
+        /// </summary>
+        private void SetInstrument()
+        {
+            g_nBufferPtr = -1;
+            g_nChannels = g_ComPort.s45_Channels;
+            g_bVarType = g_ComPort.s45_bVoltage;
+            m_sTypeList = new List<string>(g_ComPort.s45_ChTypeList);
+            g_bComboClickEnable = false;
+            SelectItem(cbiType, t => t.Name == g_ComPort.s45_Type);
+            SelectItem(cbiUnit, t => t.Aux == g_ComPort.s45_Unit);
+            g_bComboClickEnable = true;
+            lblModel.Text = g_ComPort.s45_Model;
+            lblChs.Text = g_nChannels + " CH";
+            lblType_Unit.Text = cbiType.Text + "[" + cbiUnit.Text + "]";
+            ResultTable_Init(g_nChannels);
+            LoggerTable_Init(g_nChannels);
+            Plot_Init();
+            Plot_Set();
+            Plot_Rebuild();
+        }
+
+        private void UpdateStatus(ComPort.eCOM_STATUS status)
+        {
+            PrintTip("Error: Instrument Connection Lost._错误: 仪器连接中断。", Color.Red, 0);
+            lblSta.BackColor = Color.Red;
+            lblSta.Text = General.Local.Text("Offline_脱机", 0);
+            // Closed, so that the next check of timerCheckCom connects again.
+            g_ComPort.Close();
+        }
+
+        private void FillCombo(ComboBoxItem cbi, General.type.ITEM[] list, int nID)
+        {
+            cbi.Items.AddRange(list.Select(t => new ComboItem { Text = General.Local.Text(t.Name, 0), Value = t }).ToArray());
+            SelectItem(cbi, t => t.ID == nID);
+        }
+
+        /// <summary>Selects the first entry that matches; with none, the selection stays.</summary>
+        private static void SelectItem(ComboBoxItem cbi, Func<General.type.ITEM, bool> match)
+        {
+            var select = cbi.Items.Cast<ComboItem>().FirstOrDefault(c => match((General.type.ITEM)c.Value));
+            if (select != null)
+                cbi.SelectedItem = select;
+        }
+
+        private static int SelectedID(ComboBoxItem cbi)
+        {
+            return ((General.type.ITEM)((ComboItem)cbi.SelectedItem).Value).ID;
         }
 
         /// <summary>

@@ -174,6 +174,19 @@ namespace RENRITIA {
         }
 
         /// <summary>
+        /// Builds the traces again, applies the line width and style to them and plots every
+        /// logged row again.
+        /// </summary>
+        private void Plot_Rebuild() {
+            Plot_AddChannels();
+            Plot_SetLineWidth(g_Config.nTraceWidth);
+            for (int i = 0; i < g_nChannels; i++)
+                iPlot.get_Channel(i).InterpolationStyle = (iPlotLibrary.TxiPlotInterpolationStyle)g_Config.nLineStyle;
+            for (int i = 0; i < dgvLoger.Rows.Count; i++)
+                Plot_Update(g_nChannels, i);
+        }
+
+        /// <summary>
         /// The selected trace is drawn 2 px wider than g_Config.nTraceWidth. An index that matches
         /// no channel leaves every trace at the base width.
         /// </summary>
@@ -282,7 +295,7 @@ namespace RENRITIA {
                         var sType = m_sTypeList[ch];
                         // mV readings are plotted in volts so they fit the voltage axis, e.g. 250
                         // mV becomes 0.25.
-                        if (sType.Substring(sType.Length - 2, 2) == "mV")
+                        if (sType.EndsWith("mV"))
                             y /= 1000;
                     }
                     iPlot.get_Channel(ch).AddXY(x, y);
@@ -410,7 +423,7 @@ namespace RENRITIA {
             }
             else {
                 if (g_fLastOATime == 0) g_fLastOATime = fOATime;
-                g_FetchTimer.Interval = 100;
+                g_FetchTimer.Interval = 1000;
                 double time = fOATime - g_fLastOATime;
                 n = (int)(time / General.Convert.OATime_1s + 0.5);
 

@@ -15,6 +15,9 @@ using C = General.Convert;
 using G = RENRITIA.Const;
 using ATSCPI;
 using System.IO;
+using System.Collections.Generic;
+using System.Linq;
+using System.Text;
  
 namespace RENRITIA
 {
@@ -273,6 +276,18 @@ namespace RENRITIA
 		private ComboBoxItem cbiSplit;
 
 		private ButtonX bxStart;
+
+		public MainForm()
+		{
+			this.InitializeComponent();
+			this.g_ComPort = new ComPort(this.cbiPorts);
+			this.lblPath.Text = Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.MyDocuments), "RENRITIA");
+			Directory.CreateDirectory(this.lblPath.Text);
+			this.Plot_Init();
+			this.Plot_Set();
+			this.InitFetchTimer();
+			this.timerCheckCom.Enabled = true;
+		}
 
 		public void ScanPorts()
 		{
@@ -823,6 +838,268 @@ namespace RENRITIA
 				num++;
 			}
 			return num;
+		}
+
+		/// <summary>
+		/// Adds column group i of the live grid: channel number, name, enable box, type and result.
+		/// </summary>
+		private void AddDataColumn(int i)
+		{
+			this.gridResult.Columns.Add(new DataGridViewLabelXColumn { Name = "ch" + i, Width = MainForm.M_nColChWidth, ReadOnly = true });
+			this.gridResult.Columns.Add(new DataGridViewLabelXColumn { Name = "name" + i, Width = MainForm.M_nColNameWidth, ReadOnly = true });
+			this.gridResult.Columns.Add(new DataGridViewCheckBoxXColumn { Name = "en" + i, Width = MainForm.M_nColEnWidth });
+			this.gridResult.Columns.Add(new DataGridViewLabelXColumn { Name = "type" + i, Width = MainForm.M_nColTypeWidth, ReadOnly = true });
+			this.gridResult.Columns.Add(new DataGridViewLabelXColumn { Name = "result" + i, Width = MainForm.M_nColResultWidth, ReadOnly = true });
+		}
+
+		/// <summary>
+		/// Each module starts with its header row, so row 0, g_nModuleChannels + 1, ... are heads.
+		/// </summary>
+		private bool IsModuleHead(int nRow)
+		{
+			return nRow % (this.g_nModuleChannels + 1) == 0;
+		}
+
+		/// <summary>
+		/// Opens the run's CSV file and writes its header, then clears the log and the chart. A file
+		/// name that IsValidFileName rejects, or a file that can't be created, stops the run.
+		/// </summary>
+		private bool Start()
+		{
+			string sName = this.txtPreffix.Text + DateTime.Now.ToString(G.G_Suffix[this.g_Config.nSuffix].Aux) + ".csv";
+			if (!this.IsValidFileName(sName))
+			{
+				this.PrintTip("Error: Invalid File Name._错误: 文件名无效。", Color.Red, 0);
+				this.Stop();
+				return false;
+			}
+			this.g_sFilePath = Path.Combine(this.lblPath.Text, sName);
+			try
+			{
+				this.g_fsWriteCSV = new FileStream(this.g_sFilePath, FileMode.Create, FileAccess.Write, FileShare.Read);
+			}
+			catch (Exception)
+			{
+				this.PrintTip("Error: Cannot Create File._错误: 无法创建文件。", Color.Red, 0);
+				this.Stop();
+				return false;
+			}
+			this.lblStartingTime.Text = this.lblRunningTime.Text;
+			this.CSVFile_Write(MainForm.FILE_FILENAME, sName);
+			this.CSVFile_Write(MainForm.FILE_IDN, this.g_ComPort.s45_IDN);
+			this.CSVFile_Write(MainForm.FILE_TRIGGER_TIME, this.lblStartingTime.Text);
+			this.CSVFile_Write(MainForm.FILE_CHANNELS, this.g_nChannels.ToString());
+			// Each channel's type where the instrument has one per channel, else its one type.
+			this.CSVFile_Write(MainForm.FILE_TYPE, (this.m_sTypeList.Count > 0) ? string.Join(",", this.m_sTypeList) : this.g_ComPort.s45_Type);
+			this.CSVFile_Write(MainForm.FILE_UNIT, this.g_ComPort.s45_Unit);
+			this.CSVFile_Write(MainForm.FILE_INTERVAL, this.g_Config.Rate.ToString());
+			this.CSVFile_Write(new[] { MainForm.FILE_NO, MainForm.FILE_ELAPSEDTIME, MainForm.FILE_DATETIME }.Concat(Enumerable.Range(1, this.g_nChannels).Select(n => "CH" + n)).ToArray());
+			this.g_tBuffer = new DataBuffer[G.TOTAL_BUFFER];
+			this.dgvLoger.Rows.Clear();
+			for (int i = 0; i < this.g_nChannels; i++)
+			{
+				this.iPlot.get_Channel(i).Clear();
+			}
+			this.Plot_SetXAxis();
+			return true;
+		}
+
+		private void Stop()
+		{
+			this.g_FetchTimer.Enabled = false;
+			this.timerCloseFile.Enabled = true;
+			this.bxStart.Text = S.Text("Start_开始", false);
+		}
+
+		/// <summary>
+		/// Appends one row: number, elapsed time, date-time and each reading as FormatResult gives it.
+		/// </summary>
+		private bool CSVFile_WriteLine(double[] fValueArray)
+		{
+			string[] array = new string[fValueArray.Length + 3];
+			array[0] = this.g_nBufferPtr.ToString();
+			array[1] = C.ElapsedTime(this.g_nBufferPtr * this.g_Config.Rate);
+			array[2] = this.lblRunningTime.Text;
+			for (int i = 0; i < fValueArray.Length; i++)
+			{
+				array[i + 3] = this.FormatResult(i, fValueArray[i]);
+			}
+			return this.CSVFile_Write(array);
+		}
+
+		private bool CSVFile_Write(params string[] sFields)
+		{
+			try
+			{
+				byte[] bytes = Encoding.UTF8.GetBytes(string.Join(",", sFields) + "\r\n");
+				this.g_fsWriteCSV.Write(bytes, 0, bytes.Length);
+				this.g_fsWriteCSV.Flush();
+				return true;
+			}
+			catch (Exception)
+			{
+				return false;
+			}
+		}
+
+		/// <summary>
+		/// Reads back a CSV file in the layout that Start and CSVFile_WriteLine write, into the
+		/// buffer, the log, the live grid and the chart. OPEN comes back as a reading above 2000. A
+		/// file in another layout changes nothing.
+		/// </summary>
+		private void ImportFile(string sFile)
+		{
+			string[] array = { MainForm.FILE_FILENAME, MainForm.FILE_IDN, MainForm.FILE_TRIGGER_TIME, MainForm.FILE_CHANNELS, MainForm.FILE_TYPE, MainForm.FILE_UNIT, MainForm.FILE_INTERVAL, MainForm.FILE_NO };
+			DataBuffer[] tBuffer = new DataBuffer[G.TOTAL_BUFFER];
+			string[][] sFields;
+			int nChannels;
+			int nRows;
+			try
+			{
+				sFields = File.ReadAllLines(sFile).Select(s => s.Split(',')).ToArray();
+				for (int i = 0; i < array.Length; i++)
+				{
+					if (sFields[i][0] != array[i])
+					{
+						throw new FormatException();
+					}
+				}
+				double fOAZero = C.ToOATime(sFields[2][1]);
+				nChannels = int.Parse(sFields[3][1]);
+				nRows = sFields.Length - array.Length;
+				if (nChannels < 1 || nChannels > G.MAX_CHANNELS || (sFields[4].Length != 2 && sFields[4].Length != nChannels + 1))
+				{
+					throw new FormatException();
+				}
+				for (int i = 0; i < nRows; i++)
+				{
+					string[] sa = sFields[array.Length + i];
+					if (sa.Length != nChannels + 3)
+					{
+						throw new FormatException();
+					}
+					RealData realData = new RealData(nChannels);
+					realData.Add(int.Parse(sa[0]), fOAZero, sa[2]);
+					realData.Add(sa.Skip(3).ToArray());
+					tBuffer[i].m_fOANow = realData.m_fOANow;
+					tBuffer[i].m_fValue = realData.m_sValueArray.Select(s => (s == "OPEN") ? 9999.0 : double.Parse(s)).ToArray();
+				}
+				this.g_Config.Rate = int.Parse(sFields[6][1]);
+			}
+			catch (Exception)
+			{
+				this.PrintTip("Error: Not a Data File._错误: 不是数据文件。", Color.Red, 0);
+				return;
+			}
+			MainForm.SelectItem(this.cbiRate, t => t.ID == this.g_Config.Rate);
+			this.g_tBuffer = tBuffer;
+			this.g_nChannels = nChannels;
+			string[] sTypes = sFields[4].Skip(1).ToArray();
+			this.m_sTypeList = (sTypes.Length == nChannels) ? sTypes.ToList() : new List<string>();
+			this.g_nBufferPtr = nRows - 1;
+			this.lblStartingTime.Text = sFields[2][1];
+			this.ResultTable_Init(nChannels);
+			for (int i = 0; i < nChannels; i++)
+			{
+				this.UpdateTypeGrid(i, sTypes[(sTypes.Length == nChannels) ? i : 0]);
+			}
+			this.LoggerTable_Init(nChannels);
+			this.dgvLoger.RowCount = nRows;
+			this.Plot_Rebuild();
+			this.Plot_SetXAxis();
+		}
+
+		/// <summary>
+		/// The 0-based channel of a cell of the live grid, or -1 for a module head, a separator or
+		/// an empty row.
+		/// </summary>
+		private int GetGridChannel(int nCol, int nRow)
+		{
+			if (nCol < 0 || nRow < 0 || this.IsModuleHead(nRow))
+			{
+				return -1;
+			}
+			string sGroup = new string(this.gridResult.Columns[nCol].Name.Where(char.IsDigit).ToArray());
+			if (sGroup == "" || this.gridResult["ch" + sGroup, nRow].Value == null)
+			{
+				return -1;
+			}
+			return int.Parse(this.gridResult["ch" + sGroup, nRow].Value.ToString()) - 1;
+		}
+
+		/// <summary>
+		/// Name cell: rename. Channel-number cell: colour. Type cell: per-channel type. Result
+		/// cell: a window that shows the channel's reading.
+		/// </summary>
+		private void GridResult_CellDoubleClick(object sender, DataGridViewCellEventArgs e)
+		{
+			int num = this.GetGridChannel(e.ColumnIndex, e.RowIndex);
+			if (num == -1)
+			{
+				return;
+			}
+			string name = this.gridResult.Columns[e.ColumnIndex].Name;
+			Color color = ColorTranslator.FromWin32(this.g_Config.ChannelColor[num]);
+			if (name.StartsWith("name"))
+			{
+				new ModifyName(this, num, color).ShowDialog(this);
+			}
+			else if (name.StartsWith("ch"))
+			{
+				ColorDialog colorDialog = new ColorDialog();
+				colorDialog.Color = color;
+				if (colorDialog.ShowDialog(this) == DialogResult.OK)
+				{
+					this.g_Config.ChannelColor[num] = ColorTranslator.ToWin32(colorDialog.Color);
+					string sGroup = name.Substring(2);
+					foreach (string text in new[] { "ch", "name", "type", "result" })
+					{
+						this.gridResult[text + sGroup, e.RowIndex].Style.ForeColor = colorDialog.Color;
+					}
+					this.Plot_SetColor(num, this.g_Config.ChannelColor[num]);
+				}
+			}
+			else if (name.StartsWith("type"))
+			{
+				new ModifyType(this, num, color).ShowDialog(this);
+			}
+			else if (name.StartsWith("result"))
+			{
+				if (this.g_FormChannel[num] == null)
+				{
+					this.g_FormChannel[num] = new FormChannel(this, num, color);
+				}
+				this.g_FormChannel[num].Show();
+			}
+		}
+
+		private void GridResult_CellContentClick(object sender, DataGridViewCellEventArgs e)
+		{
+			int num = this.GetGridChannel(e.ColumnIndex, e.RowIndex);
+			if (num != -1 && this.gridResult.Columns[e.ColumnIndex].Name.StartsWith("en"))
+			{
+				this.Plot_ShowChannel(num, (bool)this.gridResult[e.ColumnIndex, e.RowIndex].EditedFormattedValue);
+			}
+		}
+
+		private void GridResult_CellClick(object sender, DataGridViewCellEventArgs e)
+		{
+			int num = this.GetGridChannel(e.ColumnIndex, e.RowIndex);
+			if (num != -1)
+			{
+				this.Plot_SetSelectLineWidth(num);
+			}
+		}
+
+		/// <summary>
+		/// GetModuleColumns lays the live grid out by PanelBottom.Expanded, so the grid and the
+		/// chart are built again.
+		/// </summary>
+		private void PanelBottom_ExpandedChanged(object sender, EventArgs e)
+		{
+			this.ResultTable_Init(this.g_nChannels);
+			this.Plot_Rebuild();
+			this.Plot_Size();
 		}
 	}
 }
