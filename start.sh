@@ -4,7 +4,7 @@
 cd "$(dirname "$0")" || exit 1
 mkdir -p stubs/bin
 gcc -shared -fPIC -O2 -o stubs/bin/libmodemshim.so stubs/modemshim.c -ldl || exit 1
-dotnet build src/RENRITIA.csproj -nologo -v q || exit 1
+dotnet build src/RENRITIA.csproj -nologo -v q -clp:ErrorsOnly || exit 1
 stubs/instrument.sh "$@" &
 instrument=$!
 PATH="$PWD/stubs:$PATH" LD_PRELOAD="$PWD/stubs/bin/libmodemshim.so" mono src/bin/Debug/net48/RENRITIA.exe

@@ -94,6 +94,8 @@ namespace RENRITIA {
             btnOK.Text = "OK";
             btnOK.Click += new EventHandler(btnOK_Click);
 
+            AutoScaleDimensions = new SizeF(192F, 192F);
+            AutoScaleMode = AutoScaleMode.Dpi;
             ClientSize = new Size(447, 288);
             Controls.Add(btnCancel);
             Controls.Add(btnOK);

@@ -4,7 +4,7 @@
 cd "$(dirname "$0")/.." || exit 1
 mkdir -p stubs/bin
 gcc -shared -fPIC -O2 -o stubs/bin/libmodemshim.so stubs/modemshim.c -ldl || exit 1
-dotnet build RENRITIA.sln -nologo -v q || exit 1
+dotnet build RENRITIA.sln -nologo -v q -clp:ErrorsOnly || exit 1
 out=$(mktemp)
 LD_PRELOAD="$PWD/stubs/bin/libmodemshim.so" mono "${NUGET_PACKAGES:-$HOME/.nuget/packages}/xunit.runner.console/2.9.3/tools/net48/xunit.console.exe" \
     tests/bin/Debug/net48/RENRITIA.Tests.dll -parallel none > "$out" 2>&1
