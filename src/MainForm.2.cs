@@ -337,6 +337,7 @@ namespace RENRITIA
                 return;
             }
             // A history file may have replaced the channels; a run goes back to the instrument's.
+            // SetInstrument also sets g_nBufferPtr to -1, so the first reading starts the run.
             SetInstrument();
             g_fLastOATime = 0;
             g_bDgvLoggerChanged = false;
@@ -436,6 +437,7 @@ namespace RENRITIA
         /// </summary>
         private void SetInstrument()
         {
+            // The buffer's readings are not of these channels.
             g_nBufferPtr = -1;
             g_nChannels = g_ComPort.s45_Channels;
             g_bVarType = g_ComPort.s45_bVoltage;
