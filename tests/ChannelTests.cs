@@ -102,11 +102,9 @@ namespace RENRITIA.Tests
         [Fact]
         public void ResultCellOpensAWindowThatFollowsTheReadingUntilClosed()
         {
-            var writer = Harness.NewForm();
-            var form = Harness.NewForm();
+            var form = HistoryTests.OpenHistory();
             try
             {
-                form.Call("ImportFile", HistoryTests.WriteRun(writer, new[] { new[] { 1.0, 2.0, 3.0 } }));
                 DoubleClick(form, "result", 1);
                 var window = form.g_FormChannel[1];
                 Assert.True(window.Visible);
@@ -120,7 +118,6 @@ namespace RENRITIA.Tests
             finally
             {
                 Harness.Close(form);
-                Harness.Close(writer);
             }
         }
 

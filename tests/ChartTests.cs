@@ -1,4 +1,3 @@
-using System.IO;
 using System.Windows.Forms;
 using AxiPlotLibrary;
 using iPlotLibrary;
@@ -9,17 +8,6 @@ namespace RENRITIA.Tests
 {
     public class ChartTests
     {
-        /// <summary>A window showing three logged samples of three channels, opened as a history file.</summary>
-        private static MainForm OpenHistory()
-        {
-            var writer = Harness.NewForm();
-            string path = HistoryTests.WriteRun(writer, new[] { new[] { 10.0, 0.5, 1.0 }, new[] { 20.0, 0.6, 2.0 }, new[] { 30.0, 0.7, 3.0 } });
-            Harness.Close(writer);
-            var form = Harness.NewForm();
-            form.Call("ImportFile", path);
-            return form;
-        }
-
         private static void Choose(MainForm form, string combo, string text)
         {
             var cbi = form.Get<ComboBox>(combo);
@@ -29,7 +17,7 @@ namespace RENRITIA.Tests
         [Fact]
         public void LowerUpperAndDisplaySetTheYAxes()
         {
-            var form = OpenHistory();
+            var form = HistoryTests.OpenHistory();
             try
             {
                 var plot = form.Get<AxiPlotX>("iPlot");
@@ -55,7 +43,7 @@ namespace RENRITIA.Tests
         [Fact]
         public void XModeDivisionAndTrackingSetTheXAxisAndReplotTheLog()
         {
-            var form = OpenHistory();
+            var form = HistoryTests.OpenHistory();
             try
             {
                 var plot = form.Get<AxiPlotX>("iPlot");
@@ -85,7 +73,7 @@ namespace RENRITIA.Tests
         [Fact]
         public void TraceWidthAndLineStyleApplyToEveryTrace()
         {
-            var form = OpenHistory();
+            var form = HistoryTests.OpenHistory();
             try
             {
                 var plot = form.Get<AxiPlotX>("iPlot");

@@ -35,6 +35,17 @@ namespace RENRITIA.Tests
             return form.Get<string>("g_sFilePath");
         }
 
+        /// <summary>A window showing three logged samples of three channels, opened as a history file.</summary>
+        internal static MainForm OpenHistory()
+        {
+            var writer = Harness.NewForm();
+            string path = WriteRun(writer, new[] { new[] { 10.0, 0.5, 1.0 }, new[] { 20.0, 0.6, 2.0 }, new[] { 30.0, 0.7, 3.0 } });
+            Harness.Close(writer);
+            var form = Harness.NewForm();
+            form.Call("ImportFile", path);
+            return form;
+        }
+
         [Fact]
         public void AFileTheProgramWroteReadsBackIntoBufferLogGridAndChart()
         {

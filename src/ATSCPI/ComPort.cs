@@ -139,9 +139,10 @@ namespace ATSCPI
         public bool AT45_SetChType(int ch, string sType)
         {
             string sTypes = SetAndAsk("CHANnel:TYPE " + (ch + 1) + "," + sType, "CHANnel:TYPE?");
-            if (sTypes == null || sTypes.Split(',').ElementAtOrDefault(ch) != sType)
+            List<string> list = (sTypes == null) ? new List<string>() : sTypes.Split(',').ToList();
+            if (list.ElementAtOrDefault(ch) != sType)
                 return false;
-            s45_ChTypeList = sTypes.Split(',').ToList();
+            s45_ChTypeList = list;
             return true;
         }
 
