@@ -150,7 +150,10 @@ namespace RENRITIA
 			this.rbFilePath.Controls.AddRange(new Control[] { this.lblPath, this.btnFolder, this.btnOpenDataPath });
 			this.rbFilePath.Name = "rbFilePath";
 			this.rbFilePath.Text = S.Text("Data Folder_数据文件夹", 0);
+			this.lblPath.AutoEllipsis = true;
+			this.lblPath.AutoSize = false;
 			this.lblPath.Name = "lblPath";
+			this.lblPath.Size = new Size(200, 20);
 			this.btnFolder.Name = "btnFolder";
 			this.btnFolder.Text = S.Text("Folder..._选择文件夹...", 0);
 			this.btnFolder.Click += new System.EventHandler(this.btnFolder_Click);

@@ -1,5 +1,6 @@
 using DevComponents.DotNetBar;
 using System;
+using System.Collections.Generic;
 using System.ComponentModel;
 using System.Drawing;
 using System.Linq;
@@ -28,7 +29,7 @@ namespace RENRITIA {
             lblCh.Text = "CH" + (ch + 1);
             Text = General.Local.Text("Modify Channel Type_修改通道类型", 0);
             cbType.Items.AddRange(Const.G_ChType.Select(t => t.Name).ToArray());
-            cbType.SelectedItem = m_parentContainer.m_sTypeList[m_ch];
+            cbType.SelectedItem = m_parentContainer.m_sTypeList.ElementAtOrDefault(m_ch) ?? m_parentContainer.g_ComPort.s45_Type;
             lblCh.BackColor = color;
         }
 
@@ -39,7 +40,7 @@ namespace RENRITIA {
         private void btnOK_Click(object sender, EventArgs e) {
             string sType = cbType.Text;
             if (m_parentContainer.g_ComPort.AT45_SetChType(m_ch, sType)) {
-                m_parentContainer.m_sTypeList[m_ch] = sType;
+                m_parentContainer.m_sTypeList = new List<string>(m_parentContainer.g_ComPort.s45_ChTypeList);
                 m_parentContainer.UpdateTypeGrid(m_ch, sType);
                 m_parentContainer.UpdateLoggerTitle(m_ch, sType);
                 m_parentContainer.Plot_SetName(m_ch);

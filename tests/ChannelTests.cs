@@ -16,6 +16,21 @@ namespace RENRITIA.Tests
             form.Call("GridResult_CellDoubleClick", null, new DataGridViewCellEventArgs(cell.ColumnIndex, cell.RowIndex));
         }
 
+        /// <summary>Chooses a type in the type cell's dialog and presses OK; answers the type that the dialog showed first.</summary>
+        private static string ChooseType(MainForm form, int ch, string type)
+        {
+            string shown = null;
+            Harness.WhenShown<ModifyType>(dialog =>
+            {
+                var combo = dialog.Get<ComboBox>("cbType");
+                shown = (string)combo.SelectedItem;
+                combo.SelectedItem = type;
+                dialog.Call("btnOK_Click", null, EventArgs.Empty);
+            });
+            DoubleClick(form, "type", ch);
+            return shown;
+        }
+
         private static void Rename(MainForm form, int ch, string name)
         {
             Harness.WhenShown<ModifyName>(dialog =>
@@ -75,17 +90,30 @@ namespace RENRITIA.Tests
         [Fact]
         public void TypeCellSetsAChannelTypeThatTheInstrumentConfirms()
         {
+            // With one type for all channels the dialog shows that type, and the instrument refuses a channel's own.
+            using (var instrument = new Instrument())
+            {
+                var form = instrument.Connect();
+                try
+                {
+                    Assert.Equal("K", ChooseType(form, 2, "100mV"));
+                    Assert.Equal("Error: Cannot Set Type.", form.Get<Label>("lblTip").Text);
+                    Assert.Equal(Color.Red, form.Get<Label>("lblTip").ForeColor);
+                    Assert.Equal("K", Harness.Cell(form, "type", 2).Value);
+                    Assert.Equal("CH3", form.Get<DataGridView>("dgvLoger").Columns[5].HeaderText);
+                    Assert.Equal("003", form.Get<AxiPlotX>("iPlot").get_Channel(2).TitleText);
+                }
+                finally
+                {
+                    Harness.Close(form);
+                }
+            }
             using (var instrument = new Instrument("--channel-types"))
             {
                 var form = instrument.Connect();
                 try
                 {
-                    Harness.WhenShown<ModifyType>(dialog =>
-                    {
-                        dialog.Get<ComboBox>("cbType").SelectedItem = "100mV";
-                        dialog.Call("btnOK_Click", null, EventArgs.Empty);
-                    });
-                    DoubleClick(form, "type", 2);
+                    Assert.Equal("K", ChooseType(form, 2, "100mV"));
                     Assert.Equal("100mV", form.g_ComPort.s45_ChTypeList[2]);
                     Assert.Equal("100mV", Harness.Cell(form, "type", 2).Value);
                     Assert.Equal("CH3[100mV]", form.Get<DataGridView>("dgvLoger").Columns[5].HeaderText);

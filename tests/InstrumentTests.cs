@@ -1,4 +1,8 @@
 using System;
+using System.Diagnostics;
+using System.IO;
+using System.Text.RegularExpressions;
+using System.Threading;
 using System.Windows.Forms;
 using ATSCPI;
 using DevComponents.DotNetBar;
@@ -77,6 +81,17 @@ namespace RENRITIA.Tests
                 Assert.False(form.g_ComPort.AT45_SetUnit("F"));
                 Assert.False(form.g_ComPort.AT45_SetChType(0, "1V"));
                 Assert.True(Harness.PumpUntil(() => form.Get<Label>("lblSta").Text == "Offline", 5000));
+
+                // A port where nothing answers is asked once, not at every check of the port.
+                var silent = Process.Start(new ProcessStartInfo("socat", "-u PTY,link=/dev/ttyUSB8,raw,echo=0 STDOUT") { UseShellExecute = false, RedirectStandardOutput = true });
+                while (!File.Exists("/dev/ttyUSB8"))
+                    Thread.Sleep(50);
+                form.g_ComPort.EnumPorts();
+                form.Get<ComboBox>("cbiPorts").SelectedItem = "/dev/ttyUSB8";
+                Assert.False((bool)form.Call("CheckComReady"));
+                Assert.False((bool)form.Call("CheckComReady"));
+                Process.Start("kill", "-TERM " + silent.Id).WaitForExit();
+                Assert.Single(Regex.Matches(silent.StandardOutput.ReadToEnd(), @"\*IDN\?"));
             }
             finally
             {

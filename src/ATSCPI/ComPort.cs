@@ -18,6 +18,8 @@ namespace ATSCPI
         private readonly ComboBoxItem m_cbiPorts;
         private readonly object m_Lock = new object();
         private SerialPort m_Port;
+        /// <summary>The port and baud rate that last did not answer; not opened again until the port list changes.</summary>
+        private string m_sSilent;
 
         public string s45_IDN = "";
         public string s45_Model = "";
@@ -41,7 +43,8 @@ namespace ATSCPI
         /// <summary>
         /// Lists the serial ports. The list changes only when the set of ports did; the selection
         /// stays where its port is still there, else it goes to a port that was not listed before.
-        /// An open port that is gone is closed.
+        /// An open port that is gone is closed. A port that did not answer is tried again once the list
+        /// changed (Scan clears the list).
         /// </summary>
         public void EnumPorts()
         {
@@ -51,17 +54,23 @@ namespace ATSCPI
                 Close();
             if (sPorts.SequenceEqual(sListed))
                 return;
+            m_sSilent = null;
             string sSelected = m_cbiPorts.Text;
             m_cbiPorts.Items.Clear();
             m_cbiPorts.Items.AddRange(sPorts);
             m_cbiPorts.SelectedItem = sPorts.Contains(sSelected) ? sSelected : sPorts.Except(sListed).LastOrDefault();
         }
 
-        /// <summary>Opens the port and reads the instrument's identity, channels, type, unit and per-channel types.</summary>
+        /// <summary>
+        /// Opens the port and reads the instrument's identity, channels, type, unit and per-channel types.
+        /// False at once for the port and baud rate that did not answer last time.
+        /// </summary>
         public bool Open(string sPort, int nBaud)
         {
             lock (m_Lock)
             {
+                if (sPort + "," + nBaud == m_sSilent)
+                    return false;
                 Close();
                 try
                 {
@@ -76,11 +85,13 @@ namespace ATSCPI
                     string sTypes = Query("CHANnel:TYPE?");
                     s45_ChTypeList = sTypes == "" ? new List<string>() : sTypes.Split(',').ToList();
                     s45_bVoltage = s45_ChTypeList.Count > 0;
+                    m_sSilent = null;
                     return true;
                 }
                 catch (Exception)
                 {
                     Close();
+                    m_sSilent = sPort + "," + nBaud;
                     return false;
                 }
             }
