@@ -2,7 +2,6 @@ using System;
 using System.Diagnostics;
 using System.IO;
 using System.Text.RegularExpressions;
-using System.Threading;
 using System.Windows.Forms;
 using ATSCPI;
 using DevComponents.DotNetBar;
@@ -84,8 +83,7 @@ namespace RENRITIA.Tests
 
                 // A port where nothing answers is asked once, not at every check of the port.
                 var silent = Process.Start(new ProcessStartInfo("socat", "-u PTY,link=/dev/ttyUSB8,raw,echo=0 STDOUT") { UseShellExecute = false, RedirectStandardOutput = true });
-                while (!File.Exists("/dev/ttyUSB8"))
-                    Thread.Sleep(50);
+                Assert.True(Harness.PumpUntil(() => File.Exists("/dev/ttyUSB8"), 5000));
                 form.g_ComPort.EnumPorts();
                 form.Get<ComboBox>("cbiPorts").SelectedItem = "/dev/ttyUSB8";
                 Assert.False((bool)form.Call("CheckComReady"));
