@@ -135,6 +135,8 @@ namespace RENRITIA
                 return;
 
             var select = cbiUnit.SelectedItem as DevComponents.Editors.ComboItem;
+            if (select == null)
+                return;
             var item = select.Value as General.type.ITEM;
             // The instrument receives item.Aux, not the displayed text. The type command sends
             // cbiType.Text instead.
@@ -264,6 +266,7 @@ namespace RENRITIA
                 string strFile = openFileDialog1.FileName;
                 ImportFile(strFile);
             }
+            openFileDialog1.Dispose();
         }
 
         private void timerCloseFile_Tick(object sender, EventArgs e)
@@ -301,6 +304,8 @@ namespace RENRITIA
         private void cbiSuffix_Click(object sender, EventArgs e)
         {
             var select = cbiSuffix.SelectedItem as DevComponents.Editors.ComboItem;
+            if (select == null)
+                return;
             var item = select.Value as General.type.ITEM;
             g_Config.nSuffix = item.ID;
         }

@@ -419,9 +419,9 @@ namespace RENRITIA
 							DataGridViewLabelXCell dataGridViewLabelXCell7 = (DataGridViewLabelXCell)RuntimeHelpers.GetObjectValue(this.gridResult["type" + num5.ToString(), num6]);
 							dataGridViewLabelXCell7.Style.Font = new Font("ARIAL", (float)MainForm.M_fChFontSize, FontStyle.Bold, GraphicsUnit.Pixel);
 							dataGridViewLabelXCell7.Style.ForeColor = dataGridViewLabelXCell5.Style.ForeColor;
-							// Uses a per-channel type when the port reported a list, and the
+							// Uses the channel's type when the port's list has one, and the
 							// single instrument type otherwise.
-							if (this.g_ComPort.s45_ChTypeList.Count > 0)
+							if (this.g_ComPort.s45_ChTypeList.Count > num9)
 							{
 								dataGridViewLabelXCell7.Value = this.g_ComPort.s45_ChTypeList[num9];
 							}
@@ -518,6 +518,7 @@ namespace RENRITIA
 			if (this.g_nBufferPtr > G.TOTAL_BUFFER - 1)
 			{
 				this.PrintTip("Memory OF!_内存溢出！", Color.Red, 0);
+				return;
 			}
 			// The clock time comes from the running-time label text, not from the system clock.
 			this.g_tBuffer[this.g_nBufferPtr].m_fOANow = C.ToOATime(this.lblRunningTime.Text);
@@ -788,10 +789,10 @@ namespace RENRITIA
 								string a = (string)dataGridViewLabelXCell.Value;
 								string text = this.FormatResult(num2, fValueArray[num2]);
 								dataGridViewLabelXCell.Value = text;
-								// There is no comparison on the first fill or after OPEN, because
-								// the previous text is not a number. The channel form is not
+								// There is no comparison on the first fill or when either text is
+								// OPEN, because that text is not a number. The channel form is not
 								// updated on that pass either.
-								if (!(string.Compare(a, "", false) == 0 | string.Compare(a, "OPEN", false) == 0))
+								if (!(string.Compare(a, "", false) == 0 | string.Compare(a, "OPEN", false) == 0 | string.Compare(text, "OPEN", false) == 0))
 								{
 									double num3 = double.Parse(a);
 									double num4 = double.Parse(text);

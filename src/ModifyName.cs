@@ -43,7 +43,7 @@ namespace RENRITIA {
         /// </summary>
         private void CloseWindow() {
             m_parentContainer.g_Config.ChannelName[m_ch] = txtChName.Text.Trim();
-            m_parentContainer.UpdateNameGrid(m_ch, txtChName.Text);
+            m_parentContainer.UpdateNameGrid(m_ch, txtChName.Text.Trim());
             m_parentContainer.Plot_SetName(m_ch);
             Close();
         }

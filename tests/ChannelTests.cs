@@ -140,6 +140,9 @@ namespace RENRITIA.Tests
                 values[1] = 0.25;
                 form.Call("UpdateResultGrid", values);
                 Assert.Equal("0.2500", window.lblResult.Text);
+                values[1] = -1500;
+                form.Call("UpdateResultGrid", values);
+                Assert.Equal("OPEN", Harness.Cell(form, "result", 1).Value);
                 window.Close();
                 Assert.Null(form.g_FormChannel[1]);
             }

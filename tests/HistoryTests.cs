@@ -55,6 +55,8 @@ namespace RENRITIA.Tests
             try
             {
                 string path = WriteRun(writer, rows);
+                // Connected to a smaller instrument that reports a type per channel.
+                form.g_ComPort.s45_ChTypeList.AddRange(new[] { "T", "T" });
                 form.Call("ImportFile", path);
                 Assert.Equal(10, form.Get<int>("g_nChannels"));
                 Assert.Equal(2, form.Get<int>("g_nBufferPtr"));

@@ -51,6 +51,10 @@ namespace RENRITIA.Tests
                     Assert.Equal(log.RowCount, plot.get_Channel(0).Count);
                     Assert.Equal(0, plot.get_Channel(2).Count);
                     Assert.Equal("Start", form.Get<Button>("bxStart").Text);
+                    // A full log takes no more readings.
+                    log.RowCount = Const.TOTAL_BUFFER;
+                    form.Call("UpdateData", new double[10]);
+                    Assert.Equal("Memory OF!", form.Get<Label>("lblTip").Text);
                 }
                 finally
                 {
