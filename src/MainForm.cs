@@ -1,6 +1,5 @@
 using System;
 using System.Drawing;
-using System.Runtime.CompilerServices;
 using System.Runtime.InteropServices;
 using System.Threading;
 using System.Windows.Forms;
@@ -370,23 +369,23 @@ namespace RENRITIA
 						{
 							break;
 						}
-						DataGridViewLabelXCell dataGridViewLabelXCell = (DataGridViewLabelXCell)RuntimeHelpers.GetObjectValue(this.gridResult["ch" + num5.ToString(), num6]);
+						DataGridViewLabelXCell dataGridViewLabelXCell = (DataGridViewLabelXCell)this.gridResult["ch" + num5.ToString(), num6];
 						dataGridViewLabelXCell.Style.BackColor = Color.DimGray;
 						dataGridViewLabelXCell.ToolTipText = "Double-Click to Change Color";
-						DataGridViewLabelXCell dataGridViewLabelXCell2 = (DataGridViewLabelXCell)RuntimeHelpers.GetObjectValue(this.gridResult["name" + num5.ToString(), num6]);
+						DataGridViewLabelXCell dataGridViewLabelXCell2 = (DataGridViewLabelXCell)this.gridResult["name" + num5.ToString(), num6];
 						dataGridViewLabelXCell2.Style.BackColor = Color.DimGray;
 						dataGridViewLabelXCell2.Value = S.Text("NAME_名称", false);
 						dataGridViewLabelXCell2.Style.Font = new Font("ARIAL", (float)MainForm.M_fNameFontSize, FontStyle.Regular, GraphicsUnit.Pixel);
 						dataGridViewLabelXCell2.Style.ForeColor = Color.White;
-						DataGridViewCheckBoxCell dataGridViewCheckBoxCell = (DataGridViewCheckBoxCell)RuntimeHelpers.GetObjectValue(this.gridResult["en" + num5.ToString(), num6]);
+						DataGridViewCheckBoxCell dataGridViewCheckBoxCell = (DataGridViewCheckBoxCell)this.gridResult["en" + num5.ToString(), num6];
 						dataGridViewCheckBoxCell.Style.BackColor = Color.DimGray;
 						dataGridViewCheckBoxCell.Value = true;
-						DataGridViewLabelXCell dataGridViewLabelXCell3 = (DataGridViewLabelXCell)RuntimeHelpers.GetObjectValue(this.gridResult["type" + num5.ToString(), num6]);
+						DataGridViewLabelXCell dataGridViewLabelXCell3 = (DataGridViewLabelXCell)this.gridResult["type" + num5.ToString(), num6];
 						dataGridViewLabelXCell3.Style.BackColor = Color.DimGray;
 						dataGridViewLabelXCell3.Value = S.Text("TYPE_型号", false);
 						dataGridViewLabelXCell3.Style.Font = new Font("ARIAL", (float)MainForm.M_fChFontSize, FontStyle.Bold, GraphicsUnit.Pixel);
 						dataGridViewLabelXCell3.Style.ForeColor = Color.White;
-						DataGridViewLabelXCell dataGridViewLabelXCell4 = (DataGridViewLabelXCell)RuntimeHelpers.GetObjectValue(this.gridResult["result" + num5.ToString(), num6]);
+						DataGridViewLabelXCell dataGridViewLabelXCell4 = (DataGridViewLabelXCell)this.gridResult["result" + num5.ToString(), num6];
 						dataGridViewLabelXCell4.Value = S.Text("MODULE_模块", false) + " " + num7.ToString();
 						dataGridViewLabelXCell4.Style.ForeColor = Color.White;
 						dataGridViewLabelXCell4.Style.BackColor = Color.DimGray;
@@ -402,21 +401,21 @@ namespace RENRITIA
 						int num9 = num5 * num3 + num6 - num8;
 						if (num9 < nChannels)
 						{
-							DataGridViewLabelXCell dataGridViewLabelXCell5 = (DataGridViewLabelXCell)RuntimeHelpers.GetObjectValue(this.gridResult["ch" + num5.ToString(), num6]);
+							DataGridViewLabelXCell dataGridViewLabelXCell5 = (DataGridViewLabelXCell)this.gridResult["ch" + num5.ToString(), num6];
 							// This text is parsed back into the channel index by the Update...Grid
 							// methods. It must stay a plain 1-based number.
 							dataGridViewLabelXCell5.Value = (num9 + 1).ToString("D3");
 							dataGridViewLabelXCell5.Style.Font = new Font("Arial", (float)MainForm.M_fChFontSize, FontStyle.Bold, GraphicsUnit.Pixel);
 							dataGridViewLabelXCell5.Style.ForeColor = ColorTranslator.FromWin32(this.g_Config.ChannelColor[num9]);
 							dataGridViewLabelXCell5.ToolTipText = S.Text("Double-Click to Change Color_双击修改颜色", false);
-							DataGridViewLabelXCell dataGridViewLabelXCell6 = (DataGridViewLabelXCell)RuntimeHelpers.GetObjectValue(this.gridResult["name" + num5.ToString(), num6]);
+							DataGridViewLabelXCell dataGridViewLabelXCell6 = (DataGridViewLabelXCell)this.gridResult["name" + num5.ToString(), num6];
 							dataGridViewLabelXCell6.Style.Font = new Font("Arial", (float)MainForm.M_fNameFontSize, FontStyle.Bold, GraphicsUnit.Pixel);
 							dataGridViewLabelXCell6.Style.ForeColor = ColorTranslator.FromWin32(this.g_Config.ChannelColor[num9]);
 							dataGridViewLabelXCell6.Value = this.g_Config.ChannelName[num9].ToString();
 							dataGridViewLabelXCell6.ToolTipText = dataGridViewLabelXCell6.Value.ToString() + "\n" + this.NameToolTip();
-							DataGridViewCheckBoxCell dataGridViewCheckBoxCell2 = (DataGridViewCheckBoxCell)RuntimeHelpers.GetObjectValue(this.gridResult["en" + num5.ToString(), num6]);
+							DataGridViewCheckBoxCell dataGridViewCheckBoxCell2 = (DataGridViewCheckBoxCell)this.gridResult["en" + num5.ToString(), num6];
 							dataGridViewCheckBoxCell2.Value = this.g_Config.ChannelEnable[num9];
-							DataGridViewLabelXCell dataGridViewLabelXCell7 = (DataGridViewLabelXCell)RuntimeHelpers.GetObjectValue(this.gridResult["type" + num5.ToString(), num6]);
+							DataGridViewLabelXCell dataGridViewLabelXCell7 = (DataGridViewLabelXCell)this.gridResult["type" + num5.ToString(), num6];
 							dataGridViewLabelXCell7.Style.Font = new Font("ARIAL", (float)MainForm.M_fChFontSize, FontStyle.Bold, GraphicsUnit.Pixel);
 							dataGridViewLabelXCell7.Style.ForeColor = dataGridViewLabelXCell5.Style.ForeColor;
 							// Uses the channel's type when the port's list has one, and the
@@ -430,7 +429,7 @@ namespace RENRITIA
 								dataGridViewLabelXCell7.Value = this.g_ComPort.s45_Type;
 							}
 							dataGridViewLabelXCell7.ToolTipText = S.Text("Double-Click to Change Type_双击修改类型", false);
-							DataGridViewLabelXCell dataGridViewLabelXCell8 = (DataGridViewLabelXCell)RuntimeHelpers.GetObjectValue(this.gridResult["result" + num5.ToString(), num6]);
+							DataGridViewLabelXCell dataGridViewLabelXCell8 = (DataGridViewLabelXCell)this.gridResult["result" + num5.ToString(), num6];
 							dataGridViewLabelXCell8.Style.Font = new Font("ARIAL", (float)MainForm.M_fResultFontSize, FontStyle.Bold, GraphicsUnit.Pixel);
 							dataGridViewLabelXCell8.Value = "";
 							dataGridViewLabelXCell8.Style.Alignment = DataGridViewContentAlignment.MiddleRight;
@@ -676,7 +675,7 @@ namespace RENRITIA
 						num2--;
 						if (num2 < this.g_nChannels && this.g_Config.ChannelEnable[num2])
 						{
-							DataGridViewLabelXCell dataGridViewLabelXCell = (DataGridViewLabelXCell)RuntimeHelpers.GetObjectValue(this.gridResult["type" + i.ToString(), num]);
+							DataGridViewLabelXCell dataGridViewLabelXCell = (DataGridViewLabelXCell)this.gridResult["type" + i.ToString(), num];
 							dataGridViewLabelXCell.Style.BackColor = Color.DimGray;
 							if (this.g_bVarType)
 							{
@@ -709,7 +708,7 @@ namespace RENRITIA
 						// old type text.
 						if (num2 == channel && this.g_Config.ChannelEnable[num2])
 						{
-							DataGridViewLabelXCell dataGridViewLabelXCell = (DataGridViewLabelXCell)RuntimeHelpers.GetObjectValue(this.gridResult["type" + i.ToString(), num]);
+							DataGridViewLabelXCell dataGridViewLabelXCell = (DataGridViewLabelXCell)this.gridResult["type" + i.ToString(), num];
 							dataGridViewLabelXCell.Style.BackColor = Color.DimGray;
 							dataGridViewLabelXCell.Value = sType;
 						}
@@ -744,7 +743,7 @@ namespace RENRITIA
 						// old name.
 						if (num2 == channel && this.g_Config.ChannelEnable[num2])
 						{
-							DataGridViewLabelXCell dataGridViewLabelXCell = (DataGridViewLabelXCell)RuntimeHelpers.GetObjectValue(this.gridResult["name" + i.ToString(), num]);
+							DataGridViewLabelXCell dataGridViewLabelXCell = (DataGridViewLabelXCell)this.gridResult["name" + i.ToString(), num];
 							dataGridViewLabelXCell.Style.BackColor = Color.DimGray;
 							dataGridViewLabelXCell.Value = sName;
 							dataGridViewLabelXCell.ToolTipText = sName + "\n" + this.NameToolTip();
@@ -777,7 +776,7 @@ namespace RENRITIA
 						num2--;
 						if (num2 < this.g_nChannels && this.g_Config.ChannelEnable[num2])
 						{
-							DataGridViewLabelXCell dataGridViewLabelXCell = (DataGridViewLabelXCell)RuntimeHelpers.GetObjectValue(this.gridResult["result" + i.ToString(), num]);
+							DataGridViewLabelXCell dataGridViewLabelXCell = (DataGridViewLabelXCell)this.gridResult["result" + i.ToString(), num];
 							// This check catches readings beyond 2000 in either direction.
 							// FormatResult also returns OPEN for values at or below -1000.
 							if (Math.Abs(fValueArray[num2]) > 2000.0)
