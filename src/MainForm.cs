@@ -320,125 +320,125 @@ namespace RENRITIA
 					this.gridResult.Columns.Add(dataGridViewLabelXColumn);
 				}
 			}
-			int num = 0;
-			int num2 = 0;
-			while (num2 < this.gridResult.ColumnCount)
+			int nWidth = 0;
+			int nCol = 0;
+			while (nCol < this.gridResult.ColumnCount)
 			{
-				num += this.gridResult.Columns[num2].Width;
-				num2++;
+				nWidth += this.gridResult.Columns[nCol].Width;
+				nCol++;
 			}
 			// Widens the right panel to fit every column, plus a 20-pixel margin.
-			this.PanelRight.Width = num + 20;
+			this.PanelRight.Width = nWidth + 20;
 			int rowHeight = MainForm.M_nRowHeight;
 			// Channel rows per column group. This is capped at nChannels, so a small instrument
 			// fills only part of one group.
-			int num3;
+			int nGroupChannels;
 			if (nChannels < this.m_nGridChannels)
 			{
-				num3 = nChannels;
+				nGroupChannels = nChannels;
 			}
 			else
 			{
-				num3 = this.m_nGridChannels;
+				nGroupChannels = this.m_nGridChannels;
 			}
 			// Rows are channels plus one header per module. For example, 20 channels with 10 per
 			// module gives 20 + 2 = 22 rows.
-			int num4 = num3 + num3 / this.g_nModuleChannels;
+			int nRows = nGroupChannels + nGroupChannels / this.g_nModuleChannels;
 			// Rows are shrunk so every row fits the grid height without scrolling. Integer
 			// division can leave a few pixels unused.
-			if (MainForm.M_nRowHeight * num4 > this.gridResult.Height)
+			if (MainForm.M_nRowHeight * nRows > this.gridResult.Height)
 			{
-				rowHeight = this.gridResult.Height / num4;
+				rowHeight = this.gridResult.Height / nRows;
 			}
 			this.gridResult.RowTemplate.Height = rowHeight;
-			this.gridResult.RowCount = num4;
-			int num5 = 0;
-			while (num5 < this.m_nDataColumns)
+			this.gridResult.RowCount = nRows;
+			int nGroup = 0;
+			while (nGroup < this.m_nDataColumns)
 			{
-				int num6 = 0;
-				while (num6 < this.gridResult.RowCount)
+				int nRow = 0;
+				while (nRow < this.gridResult.RowCount)
 				{
-					if (this.IsModuleHead(num6))
+					if (this.IsModuleHead(nRow))
 					{
 						// Module number, counted from 1. With 10 channels per module and 20 per
 						// group, group 1, row 11 gives 1*20/10 + 11/11 + 1 = 4.
-						int num7 = num5 * this.m_nGridChannels / this.g_nModuleChannels + num6 / (this.g_nModuleChannels + 1) + 1;
+						int nModule = nGroup * this.m_nGridChannels / this.g_nModuleChannels + nRow / (this.g_nModuleChannels + 1) + 1;
 						// Labelling of this column stops once the module number passes nChannels /
 						// g_nModuleChannels. That is integer division.
-						if (num7 > nChannels / this.g_nModuleChannels)
+						if (nModule > nChannels / this.g_nModuleChannels)
 						{
 							break;
 						}
-						DataGridViewLabelXCell dataGridViewLabelXCell = (DataGridViewLabelXCell)this.gridResult["ch" + num5.ToString(), num6];
-						dataGridViewLabelXCell.Style.BackColor = Color.DimGray;
-						dataGridViewLabelXCell.ToolTipText = "Double-Click to Change Color";
-						DataGridViewLabelXCell dataGridViewLabelXCell2 = (DataGridViewLabelXCell)this.gridResult["name" + num5.ToString(), num6];
-						dataGridViewLabelXCell2.Style.BackColor = Color.DimGray;
-						dataGridViewLabelXCell2.Value = S.Text("NAME_名称", false);
-						dataGridViewLabelXCell2.Style.Font = new Font("ARIAL", (float)MainForm.M_fNameFontSize, FontStyle.Regular, GraphicsUnit.Pixel);
-						dataGridViewLabelXCell2.Style.ForeColor = Color.White;
-						DataGridViewCheckBoxCell dataGridViewCheckBoxCell = (DataGridViewCheckBoxCell)this.gridResult["en" + num5.ToString(), num6];
-						dataGridViewCheckBoxCell.Style.BackColor = Color.DimGray;
-						dataGridViewCheckBoxCell.Value = true;
-						DataGridViewLabelXCell dataGridViewLabelXCell3 = (DataGridViewLabelXCell)this.gridResult["type" + num5.ToString(), num6];
-						dataGridViewLabelXCell3.Style.BackColor = Color.DimGray;
-						dataGridViewLabelXCell3.Value = S.Text("TYPE_型号", false);
-						dataGridViewLabelXCell3.Style.Font = new Font("ARIAL", (float)MainForm.M_fChFontSize, FontStyle.Bold, GraphicsUnit.Pixel);
-						dataGridViewLabelXCell3.Style.ForeColor = Color.White;
-						DataGridViewLabelXCell dataGridViewLabelXCell4 = (DataGridViewLabelXCell)this.gridResult["result" + num5.ToString(), num6];
-						dataGridViewLabelXCell4.Value = S.Text("MODULE_模块", false) + " " + num7.ToString();
-						dataGridViewLabelXCell4.Style.ForeColor = Color.White;
-						dataGridViewLabelXCell4.Style.BackColor = Color.DimGray;
-						dataGridViewLabelXCell4.Style.Font = new Font("ARIAL", (float)MainForm.M_fResultFontSize, FontStyle.Bold, GraphicsUnit.Pixel);
+						DataGridViewLabelXCell cellCh = (DataGridViewLabelXCell)this.gridResult["ch" + nGroup.ToString(), nRow];
+						cellCh.Style.BackColor = Color.DimGray;
+						cellCh.ToolTipText = "Double-Click to Change Color";
+						DataGridViewLabelXCell cellName = (DataGridViewLabelXCell)this.gridResult["name" + nGroup.ToString(), nRow];
+						cellName.Style.BackColor = Color.DimGray;
+						cellName.Value = S.Text("NAME_名称", false);
+						cellName.Style.Font = new Font("ARIAL", (float)MainForm.M_fNameFontSize, FontStyle.Regular, GraphicsUnit.Pixel);
+						cellName.Style.ForeColor = Color.White;
+						DataGridViewCheckBoxCell cellEnable = (DataGridViewCheckBoxCell)this.gridResult["en" + nGroup.ToString(), nRow];
+						cellEnable.Style.BackColor = Color.DimGray;
+						cellEnable.Value = true;
+						DataGridViewLabelXCell cellType = (DataGridViewLabelXCell)this.gridResult["type" + nGroup.ToString(), nRow];
+						cellType.Style.BackColor = Color.DimGray;
+						cellType.Value = S.Text("TYPE_型号", false);
+						cellType.Style.Font = new Font("ARIAL", (float)MainForm.M_fChFontSize, FontStyle.Bold, GraphicsUnit.Pixel);
+						cellType.Style.ForeColor = Color.White;
+						DataGridViewLabelXCell cellResult = (DataGridViewLabelXCell)this.gridResult["result" + nGroup.ToString(), nRow];
+						cellResult.Value = S.Text("MODULE_模块", false) + " " + nModule.ToString();
+						cellResult.Style.ForeColor = Color.White;
+						cellResult.Style.BackColor = Color.DimGray;
+						cellResult.Style.Font = new Font("ARIAL", (float)MainForm.M_fResultFontSize, FontStyle.Bold, GraphicsUnit.Pixel);
 					}
 					else
 					{
 						// The number of header rows at or above this row, counting its own
 						// module's header.
-						int num8 = num6 / (this.g_nModuleChannels + 1) + 1;
+						int nHeads = nRow / (this.g_nModuleChannels + 1) + 1;
 						// Channel index, counted from 0. With 10 per module and 20 per group,
 						// group 1, row 12 gives 20 + 12 - 2 = 30, shown as "031".
-						int num9 = num5 * num3 + num6 - num8;
-						if (num9 < nChannels)
+						int nCh = nGroup * nGroupChannels + nRow - nHeads;
+						if (nCh < nChannels)
 						{
-							DataGridViewLabelXCell dataGridViewLabelXCell5 = (DataGridViewLabelXCell)this.gridResult["ch" + num5.ToString(), num6];
+							DataGridViewLabelXCell cellCh = (DataGridViewLabelXCell)this.gridResult["ch" + nGroup.ToString(), nRow];
 							// This text is parsed back into the channel index by the Update...Grid
 							// methods. It must stay a plain 1-based number.
-							dataGridViewLabelXCell5.Value = (num9 + 1).ToString("D3");
-							dataGridViewLabelXCell5.Style.Font = new Font("Arial", (float)MainForm.M_fChFontSize, FontStyle.Bold, GraphicsUnit.Pixel);
-							dataGridViewLabelXCell5.Style.ForeColor = ColorTranslator.FromWin32(this.g_Config.ChannelColor[num9]);
-							dataGridViewLabelXCell5.ToolTipText = S.Text("Double-Click to Change Color_双击修改颜色", false);
-							DataGridViewLabelXCell dataGridViewLabelXCell6 = (DataGridViewLabelXCell)this.gridResult["name" + num5.ToString(), num6];
-							dataGridViewLabelXCell6.Style.Font = new Font("Arial", (float)MainForm.M_fNameFontSize, FontStyle.Bold, GraphicsUnit.Pixel);
-							dataGridViewLabelXCell6.Style.ForeColor = ColorTranslator.FromWin32(this.g_Config.ChannelColor[num9]);
-							dataGridViewLabelXCell6.Value = this.g_Config.ChannelName[num9].ToString();
-							dataGridViewLabelXCell6.ToolTipText = dataGridViewLabelXCell6.Value.ToString() + "\n" + this.NameToolTip();
-							DataGridViewCheckBoxCell dataGridViewCheckBoxCell2 = (DataGridViewCheckBoxCell)this.gridResult["en" + num5.ToString(), num6];
-							dataGridViewCheckBoxCell2.Value = this.g_Config.ChannelEnable[num9];
-							DataGridViewLabelXCell dataGridViewLabelXCell7 = (DataGridViewLabelXCell)this.gridResult["type" + num5.ToString(), num6];
-							dataGridViewLabelXCell7.Style.Font = new Font("ARIAL", (float)MainForm.M_fChFontSize, FontStyle.Bold, GraphicsUnit.Pixel);
-							dataGridViewLabelXCell7.Style.ForeColor = dataGridViewLabelXCell5.Style.ForeColor;
+							cellCh.Value = (nCh + 1).ToString("D3");
+							cellCh.Style.Font = new Font("Arial", (float)MainForm.M_fChFontSize, FontStyle.Bold, GraphicsUnit.Pixel);
+							cellCh.Style.ForeColor = ColorTranslator.FromWin32(this.g_Config.ChannelColor[nCh]);
+							cellCh.ToolTipText = S.Text("Double-Click to Change Color_双击修改颜色", false);
+							DataGridViewLabelXCell cellName = (DataGridViewLabelXCell)this.gridResult["name" + nGroup.ToString(), nRow];
+							cellName.Style.Font = new Font("Arial", (float)MainForm.M_fNameFontSize, FontStyle.Bold, GraphicsUnit.Pixel);
+							cellName.Style.ForeColor = ColorTranslator.FromWin32(this.g_Config.ChannelColor[nCh]);
+							cellName.Value = this.g_Config.ChannelName[nCh].ToString();
+							cellName.ToolTipText = cellName.Value.ToString() + "\n" + this.NameToolTip();
+							DataGridViewCheckBoxCell cellEnable = (DataGridViewCheckBoxCell)this.gridResult["en" + nGroup.ToString(), nRow];
+							cellEnable.Value = this.g_Config.ChannelEnable[nCh];
+							DataGridViewLabelXCell cellType = (DataGridViewLabelXCell)this.gridResult["type" + nGroup.ToString(), nRow];
+							cellType.Style.Font = new Font("ARIAL", (float)MainForm.M_fChFontSize, FontStyle.Bold, GraphicsUnit.Pixel);
+							cellType.Style.ForeColor = cellCh.Style.ForeColor;
 							// Uses the channel's type when the port's list has one, and the
 							// single instrument type otherwise.
-							if (this.g_ComPort.s45_ChTypeList.Count > num9)
+							if (this.g_ComPort.s45_ChTypeList.Count > nCh)
 							{
-								dataGridViewLabelXCell7.Value = this.g_ComPort.s45_ChTypeList[num9];
+								cellType.Value = this.g_ComPort.s45_ChTypeList[nCh];
 							}
 							else
 							{
-								dataGridViewLabelXCell7.Value = this.g_ComPort.s45_Type;
+								cellType.Value = this.g_ComPort.s45_Type;
 							}
-							dataGridViewLabelXCell7.ToolTipText = S.Text("Double-Click to Change Type_双击修改类型", false);
-							DataGridViewLabelXCell dataGridViewLabelXCell8 = (DataGridViewLabelXCell)this.gridResult["result" + num5.ToString(), num6];
-							dataGridViewLabelXCell8.Style.Font = new Font("ARIAL", (float)MainForm.M_fResultFontSize, FontStyle.Bold, GraphicsUnit.Pixel);
-							dataGridViewLabelXCell8.Value = "";
-							dataGridViewLabelXCell8.Style.Alignment = DataGridViewContentAlignment.MiddleRight;
-							dataGridViewLabelXCell8.Style.ForeColor = dataGridViewLabelXCell5.Style.ForeColor;
+							cellType.ToolTipText = S.Text("Double-Click to Change Type_双击修改类型", false);
+							DataGridViewLabelXCell cellResult = (DataGridViewLabelXCell)this.gridResult["result" + nGroup.ToString(), nRow];
+							cellResult.Style.Font = new Font("ARIAL", (float)MainForm.M_fResultFontSize, FontStyle.Bold, GraphicsUnit.Pixel);
+							cellResult.Value = "";
+							cellResult.Style.Alignment = DataGridViewContentAlignment.MiddleRight;
+							cellResult.Style.ForeColor = cellCh.Style.ForeColor;
 						}
 					}
-					num6++;
+					nRow++;
 				}
-				num5++;
+				nGroup++;
 			}
 			// After a rebuild, shows the latest stored reading again instead of blank result
 			// cells.
