@@ -478,25 +478,25 @@ namespace RENRITIA
 			dataGridViewLabelXColumn.Visible = (this.g_Config.nXTime != 2);
 			dataGridViewLabelXColumn.DefaultCellStyle.BackColor = Color.Silver;
 			this.dgvLoger.Columns.Add(dataGridViewLabelXColumn);
-			int num = 1;
-			while (num <= channels)
+			int nCh = 1;
+			while (nCh <= channels)
 			{
 				dataGridViewLabelXColumn = new DataGridViewLabelXColumn
 				{
 					AutoSizeMode = DataGridViewAutoSizeColumnMode.DisplayedCells
 				};
-				string text = null;
+				string sType = null;
 				if (this.g_ComPort.s45_bVoltage && this.m_sTypeList.Count > 0)
 				{
-					text = "[" + this.m_sTypeList[num - 1] + "]";
+					sType = "[" + this.m_sTypeList[nCh - 1] + "]";
 				}
 				// Column names become the channel prefix, the number, and an optional "[type]".
 				// DgvLoger_CellValueNeeded reads the channel back by skipping two characters, so
 				// the prefix must stay two characters long.
-				string text2 = G.dgvLogger_Ch + num.ToString() + text;
-				dataGridViewLabelXColumn.Name = (dataGridViewLabelXColumn.Text = text2);
+				string sName = G.dgvLogger_Ch + nCh.ToString() + sType;
+				dataGridViewLabelXColumn.Name = (dataGridViewLabelXColumn.Text = sName);
 				this.dgvLoger.Columns.Add(dataGridViewLabelXColumn);
-				num++;
+				nCh++;
 			}
 		}
 
@@ -630,20 +630,20 @@ namespace RENRITIA
 			}
 			// Gets the channel number from the column Name. For example, "CH12[10mV]" has '[' at
 			// index 4, so Substring(2, 2) gives "12".
-			int num = name.IndexOf('[');
-			int num2;
-			if (num == -1)
+			int nBracket = name.IndexOf('[');
+			int nCh;
+			if (nBracket == -1)
 			{
-				num2 = int.Parse(name.Substring(2));
+				nCh = int.Parse(name.Substring(2));
 			}
 			else
 			{
-				num2 = int.Parse(name.Substring(2, num - 2));
+				nCh = int.Parse(name.Substring(2, nBracket - 2));
 			}
 			// Any failure here, such as a short value array, leaves the cell empty.
 			try
 			{
-				e.Value = this.FormatResult(num2 - 1, this.g_tBuffer[e.RowIndex].m_fValue[num2 - 1]);
+				e.Value = this.FormatResult(nCh - 1, this.g_tBuffer[e.RowIndex].m_fValue[nCh - 1]);
 			}
 			catch
 			{
@@ -658,32 +658,32 @@ namespace RENRITIA
 		{
 			for (int i = 0; i < this.m_nDataColumns; i++)
 			{
-				int num = 0;
-				while (num < this.gridResult.RowCount)
+				int nRow = 0;
+				while (nRow < this.gridResult.RowCount)
 				{
-					if (!this.IsModuleHead(num))
+					if (!this.IsModuleHead(nRow))
 					{
-						DataGridViewCell dataGridViewCell = this.gridResult["ch" + i.ToString(), num];
+						DataGridViewCell cellCh = this.gridResult["ch" + i.ToString(), nRow];
 						// Channels are filled column group by column group, so the first empty
 						// channel cell comes after the last channel and the whole scan can end
 						// there.
-						if (dataGridViewCell.Value == null)
+						if (cellCh.Value == null)
 						{
 							return;
 						}
-						int num2 = int.Parse(dataGridViewCell.Value.ToString());
-						num2--;
-						if (num2 < this.g_nChannels && this.g_Config.ChannelEnable[num2])
+						int nCh = int.Parse(cellCh.Value.ToString());
+						nCh--;
+						if (nCh < this.g_nChannels && this.g_Config.ChannelEnable[nCh])
 						{
-							DataGridViewLabelXCell dataGridViewLabelXCell = (DataGridViewLabelXCell)this.gridResult["type" + i.ToString(), num];
+							DataGridViewLabelXCell dataGridViewLabelXCell = (DataGridViewLabelXCell)this.gridResult["type" + i.ToString(), nRow];
 							dataGridViewLabelXCell.Style.BackColor = Color.DimGray;
 							if (this.g_bVarType)
 							{
-								dataGridViewLabelXCell.Value = this.g_ComPort.s45_ChTypeList[num2];
+								dataGridViewLabelXCell.Value = this.g_ComPort.s45_ChTypeList[nCh];
 							}
 						}
 					}
-					num++;
+					nRow++;
 				}
 			}
 		}
@@ -692,28 +692,28 @@ namespace RENRITIA
 		{
 			for (int i = 0; i < this.m_nDataColumns; i++)
 			{
-				int num = 0;
-				while (num < this.gridResult.RowCount)
+				int nRow = 0;
+				while (nRow < this.gridResult.RowCount)
 				{
-					if (!this.IsModuleHead(num))
+					if (!this.IsModuleHead(nRow))
 					{
-						DataGridViewCell dataGridViewCell = this.gridResult["ch" + i.ToString(), num];
-						if (dataGridViewCell.Value == null)
+						DataGridViewCell cellCh = this.gridResult["ch" + i.ToString(), nRow];
+						if (cellCh.Value == null)
 						{
 							return;
 						}
-						int num2 = int.Parse(dataGridViewCell.Value.ToString());
-						num2--;
+						int nCh = int.Parse(cellCh.Value.ToString());
+						nCh--;
 						// Only an enabled channel's cell is changed. A disabled channel keeps its
 						// old type text.
-						if (num2 == channel && this.g_Config.ChannelEnable[num2])
+						if (nCh == channel && this.g_Config.ChannelEnable[nCh])
 						{
-							DataGridViewLabelXCell dataGridViewLabelXCell = (DataGridViewLabelXCell)this.gridResult["type" + i.ToString(), num];
+							DataGridViewLabelXCell dataGridViewLabelXCell = (DataGridViewLabelXCell)this.gridResult["type" + i.ToString(), nRow];
 							dataGridViewLabelXCell.Style.BackColor = Color.DimGray;
 							dataGridViewLabelXCell.Value = sType;
 						}
 					}
-					num++;
+					nRow++;
 				}
 			}
 		}
@@ -727,29 +727,29 @@ namespace RENRITIA
 		{
 			for (int i = 0; i < this.m_nDataColumns; i++)
 			{
-				int num = 0;
-				while (num < this.gridResult.RowCount)
+				int nRow = 0;
+				while (nRow < this.gridResult.RowCount)
 				{
-					if (!this.IsModuleHead(num))
+					if (!this.IsModuleHead(nRow))
 					{
-						DataGridViewCell dataGridViewCell = this.gridResult["ch" + i.ToString(), num];
-						if (dataGridViewCell.Value == null)
+						DataGridViewCell cellCh = this.gridResult["ch" + i.ToString(), nRow];
+						if (cellCh.Value == null)
 						{
 							return;
 						}
-						int num2 = int.Parse(dataGridViewCell.Value.ToString());
-						num2--;
+						int nCh = int.Parse(cellCh.Value.ToString());
+						nCh--;
 						// Only an enabled channel's cell is changed. A disabled channel keeps its
 						// old name.
-						if (num2 == channel && this.g_Config.ChannelEnable[num2])
+						if (nCh == channel && this.g_Config.ChannelEnable[nCh])
 						{
-							DataGridViewLabelXCell dataGridViewLabelXCell = (DataGridViewLabelXCell)this.gridResult["name" + i.ToString(), num];
+							DataGridViewLabelXCell dataGridViewLabelXCell = (DataGridViewLabelXCell)this.gridResult["name" + i.ToString(), nRow];
 							dataGridViewLabelXCell.Style.BackColor = Color.DimGray;
 							dataGridViewLabelXCell.Value = sName;
 							dataGridViewLabelXCell.ToolTipText = sName + "\n" + this.NameToolTip();
 						}
 					}
-					num++;
+					nRow++;
 				}
 			}
 		}
@@ -762,40 +762,40 @@ namespace RENRITIA
 		{
 			for (int i = 0; i < this.m_nDataColumns; i++)
 			{
-				int num = 0;
-				while (num < this.gridResult.RowCount)
+				int nRow = 0;
+				while (nRow < this.gridResult.RowCount)
 				{
-					if (!this.IsModuleHead(num))
+					if (!this.IsModuleHead(nRow))
 					{
-						DataGridViewCell dataGridViewCell = this.gridResult["ch" + i.ToString(), num];
-						if (dataGridViewCell.Value == null)
+						DataGridViewCell cellCh = this.gridResult["ch" + i.ToString(), nRow];
+						if (cellCh.Value == null)
 						{
 							return;
 						}
-						int num2 = int.Parse(dataGridViewCell.Value.ToString());
-						num2--;
-						if (num2 < this.g_nChannels && this.g_Config.ChannelEnable[num2])
+						int nCh = int.Parse(cellCh.Value.ToString());
+						nCh--;
+						if (nCh < this.g_nChannels && this.g_Config.ChannelEnable[nCh])
 						{
-							DataGridViewLabelXCell dataGridViewLabelXCell = (DataGridViewLabelXCell)this.gridResult["result" + i.ToString(), num];
+							DataGridViewLabelXCell dataGridViewLabelXCell = (DataGridViewLabelXCell)this.gridResult["result" + i.ToString(), nRow];
 							// This check catches readings beyond 2000 in either direction.
 							// FormatResult also returns OPEN for values at or below -1000.
-							if (Math.Abs(fValueArray[num2]) > 2000.0)
+							if (Math.Abs(fValueArray[nCh]) > 2000.0)
 							{
 								dataGridViewLabelXCell.Value = "OPEN";
 							}
 							else
 							{
-								string a = (string)dataGridViewLabelXCell.Value;
-								string text = this.FormatResult(num2, fValueArray[num2]);
-								dataGridViewLabelXCell.Value = text;
+								string sOld = (string)dataGridViewLabelXCell.Value;
+								string sNew = this.FormatResult(nCh, fValueArray[nCh]);
+								dataGridViewLabelXCell.Value = sNew;
 								// There is no comparison on the first fill or when either text is
 								// OPEN, because that text is not a number. The channel form is not
 								// updated on that pass either.
-								if (!(string.Compare(a, "", false) == 0 | string.Compare(a, "OPEN", false) == 0 | string.Compare(text, "OPEN", false) == 0))
+								if (!(string.Compare(sOld, "", false) == 0 | string.Compare(sOld, "OPEN", false) == 0 | string.Compare(sNew, "OPEN", false) == 0))
 								{
-									double num3 = double.Parse(a);
-									double num4 = double.Parse(text);
-									if (Math.Abs(num3 - num4) >= 1.0)
+									double fOld = double.Parse(sOld);
+									double fNew = double.Parse(sNew);
+									if (Math.Abs(fOld - fNew) >= 1.0)
 									{
 										dataGridViewLabelXCell.Style.BackColor = Color.DimGray;
 									}
@@ -803,15 +803,15 @@ namespace RENRITIA
 									{
 										dataGridViewLabelXCell.Style.BackColor = Color.Black;
 									}
-									if (this.g_FormChannel[num2] != null)
+									if (this.g_FormChannel[nCh] != null)
 									{
-										this.g_FormChannel[num2].lblResult.Text = text;
+										this.g_FormChannel[nCh].lblResult.Text = sNew;
 									}
 								}
 							}
 						}
 					}
-					num++;
+					nRow++;
 				}
 			}
 		}
@@ -832,12 +832,12 @@ namespace RENRITIA
 			}
 			// This rounds up. For example, 50 channels at 20 per group gives 2 groups plus 1 for
 			// the remainder, so 3.
-			int num = nChCount / this.m_nGridChannels;
+			int nColumns = nChCount / this.m_nGridChannels;
 			if (nChCount % this.m_nGridChannels > 0)
 			{
-				num++;
+				nColumns++;
 			}
-			return num;
+			return nColumns;
 		}
 
 		/// <summary>
