@@ -17,9 +17,9 @@ namespace RENRITIA {
         public static readonly int M_nColTypeWidth = 60;
         public static readonly int M_nColResultWidth = 80;
         public static readonly int M_nRowHeight = 60;
-        public static readonly int M_fChFontSize = 16;
-        public static readonly int M_fNameFontSize = 12;
-        public static readonly int M_fResultFontSize = 18;
+        public static readonly float M_fChFontSize = 16;
+        public static readonly float M_fNameFontSize = 12;
+        public static readonly float M_fResultFontSize = 18;
 
         public static readonly string FILE_FILENAME = "FILE NAME";
         public static readonly string FILE_IDN = "IDN";

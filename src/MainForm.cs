@@ -375,7 +375,7 @@ namespace RENRITIA
 						DataGridViewLabelXCell cellName = (DataGridViewLabelXCell)this.gridResult["name" + nGroup.ToString(), nRow];
 						cellName.Style.BackColor = Color.DimGray;
 						cellName.Value = S.Text("NAME_名称", false);
-						cellName.Style.Font = new Font("ARIAL", (float)MainForm.M_fNameFontSize, FontStyle.Regular, GraphicsUnit.Pixel);
+						cellName.Style.Font = new Font("ARIAL", MainForm.M_fNameFontSize, FontStyle.Regular, GraphicsUnit.Pixel);
 						cellName.Style.ForeColor = Color.White;
 						DataGridViewCheckBoxCell cellEnable = (DataGridViewCheckBoxCell)this.gridResult["en" + nGroup.ToString(), nRow];
 						cellEnable.Style.BackColor = Color.DimGray;
@@ -383,13 +383,13 @@ namespace RENRITIA
 						DataGridViewLabelXCell cellType = (DataGridViewLabelXCell)this.gridResult["type" + nGroup.ToString(), nRow];
 						cellType.Style.BackColor = Color.DimGray;
 						cellType.Value = S.Text("TYPE_型号", false);
-						cellType.Style.Font = new Font("ARIAL", (float)MainForm.M_fChFontSize, FontStyle.Bold, GraphicsUnit.Pixel);
+						cellType.Style.Font = new Font("ARIAL", MainForm.M_fChFontSize, FontStyle.Bold, GraphicsUnit.Pixel);
 						cellType.Style.ForeColor = Color.White;
 						DataGridViewLabelXCell cellResult = (DataGridViewLabelXCell)this.gridResult["result" + nGroup.ToString(), nRow];
 						cellResult.Value = S.Text("MODULE_模块", false) + " " + nModule.ToString();
 						cellResult.Style.ForeColor = Color.White;
 						cellResult.Style.BackColor = Color.DimGray;
-						cellResult.Style.Font = new Font("ARIAL", (float)MainForm.M_fResultFontSize, FontStyle.Bold, GraphicsUnit.Pixel);
+						cellResult.Style.Font = new Font("ARIAL", MainForm.M_fResultFontSize, FontStyle.Bold, GraphicsUnit.Pixel);
 					}
 					else
 					{
@@ -405,18 +405,18 @@ namespace RENRITIA
 							// This text is parsed back into the channel index by the Update...Grid
 							// methods. It must stay a plain 1-based number.
 							cellCh.Value = (nCh + 1).ToString("D3");
-							cellCh.Style.Font = new Font("Arial", (float)MainForm.M_fChFontSize, FontStyle.Bold, GraphicsUnit.Pixel);
+							cellCh.Style.Font = new Font("Arial", MainForm.M_fChFontSize, FontStyle.Bold, GraphicsUnit.Pixel);
 							cellCh.Style.ForeColor = ColorTranslator.FromWin32(this.g_Config.ChannelColor[nCh]);
 							cellCh.ToolTipText = S.Text("Double-Click to Change Color_双击修改颜色", false);
 							DataGridViewLabelXCell cellName = (DataGridViewLabelXCell)this.gridResult["name" + nGroup.ToString(), nRow];
-							cellName.Style.Font = new Font("Arial", (float)MainForm.M_fNameFontSize, FontStyle.Bold, GraphicsUnit.Pixel);
+							cellName.Style.Font = new Font("Arial", MainForm.M_fNameFontSize, FontStyle.Bold, GraphicsUnit.Pixel);
 							cellName.Style.ForeColor = ColorTranslator.FromWin32(this.g_Config.ChannelColor[nCh]);
-							cellName.Value = this.g_Config.ChannelName[nCh].ToString();
+							cellName.Value = this.g_Config.ChannelName[nCh];
 							cellName.ToolTipText = cellName.Value.ToString() + "\n" + this.NameToolTip();
 							DataGridViewCheckBoxCell cellEnable = (DataGridViewCheckBoxCell)this.gridResult["en" + nGroup.ToString(), nRow];
 							cellEnable.Value = this.g_Config.ChannelEnable[nCh];
 							DataGridViewLabelXCell cellType = (DataGridViewLabelXCell)this.gridResult["type" + nGroup.ToString(), nRow];
-							cellType.Style.Font = new Font("ARIAL", (float)MainForm.M_fChFontSize, FontStyle.Bold, GraphicsUnit.Pixel);
+							cellType.Style.Font = new Font("ARIAL", MainForm.M_fChFontSize, FontStyle.Bold, GraphicsUnit.Pixel);
 							cellType.Style.ForeColor = cellCh.Style.ForeColor;
 							// Uses the channel's type when the port's list has one, and the
 							// single instrument type otherwise.
@@ -430,7 +430,7 @@ namespace RENRITIA
 							}
 							cellType.ToolTipText = S.Text("Double-Click to Change Type_双击修改类型", false);
 							DataGridViewLabelXCell cellResult = (DataGridViewLabelXCell)this.gridResult["result" + nGroup.ToString(), nRow];
-							cellResult.Style.Font = new Font("ARIAL", (float)MainForm.M_fResultFontSize, FontStyle.Bold, GraphicsUnit.Pixel);
+							cellResult.Style.Font = new Font("ARIAL", MainForm.M_fResultFontSize, FontStyle.Bold, GraphicsUnit.Pixel);
 							cellResult.Value = "";
 							cellResult.Style.Alignment = DataGridViewContentAlignment.MiddleRight;
 							cellResult.Style.ForeColor = cellCh.Style.ForeColor;
