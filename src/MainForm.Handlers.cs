@@ -140,8 +140,7 @@ namespace RENRITIA
             var item = select.Value as General.type.ITEM;
             // The instrument receives item.Aux, not the displayed text. The type command sends
             // cbiType.Text instead.
-            string aux = item.Aux;
-            if (!g_ComPort.AT45_SetUnit(aux))
+            if (!g_ComPort.AT45_SetUnit(item.Aux))
             {
                 PrintTip("Error: Cannot Set Unit._错误: 无法设置仪器温度单位。", Color.Red, 0);
                 ErrorBox(lblTip.Text, null);
@@ -177,7 +176,7 @@ namespace RENRITIA
             int nStyle = (select == null) ? Const.G_XTime[0].ID : item.ID;
             g_Config.nXTime = nStyle;
             // Column 2 is hidden when nXTime is 2.
-            dgvLoger.Columns[2].Visible = (g_Config.nXTime == 2)?false:true;
+            dgvLoger.Columns[2].Visible = g_Config.nXTime != 2;
 
             Plot_SetXAxis();
 
@@ -263,8 +262,7 @@ namespace RENRITIA
 
             if (openFileDialog1.ShowDialog() == System.Windows.Forms.DialogResult.OK)
             {
-                string strFile = openFileDialog1.FileName;
-                ImportFile(strFile);
+                ImportFile(openFileDialog1.FileName);
             }
             openFileDialog1.Dispose();
         }
