@@ -149,10 +149,9 @@ namespace RENRITIA {
                     }
                     var cell = gridResult.Rows[r].Cells[sCol];
                     if (cell.Value == null) break;
-                    string s = cell.Value.ToString();
                     // The grid shows 1-based numbers and iPlot channels are 0-based, e.g. "5"
                     // becomes channel 4.
-                    int nCh = int.Parse(s);
+                    int nCh = int.Parse(cell.Value.ToString());
                     nCh--;
                     // iPlot expects a Win32 colour value, not an ARGB value.
                     int nColor = ColorTranslator.ToWin32(cell.Style.ForeColor);
@@ -213,22 +212,22 @@ namespace RENRITIA {
             Plot_Size();
 
             var cbi = (ComboItem)cbiLower.SelectedItem;
-            var unit = (General.type.ITEM)cbi.Value;
+            var item = (General.type.ITEM)cbi.Value;
             var axis = iPlot.get_YAxis(0);
             double v;
 
-            if (unit.fValue == General.type.INVALID_VALUE)
-                v = Convert.ToDouble(unit.ID);
+            if (item.fValue == General.type.INVALID_VALUE)
+                v = item.ID;
             else
-                v = unit.fValue;
+                v = item.fValue;
             axis.Min = v;
 
             cbi = (ComboItem)cbiUpper.SelectedItem;
-            unit = (General.type.ITEM)cbi.Value;
-            if (unit.fValue == General.type.INVALID_VALUE)
-                v = Convert.ToDouble(unit.ID);
+            item = (General.type.ITEM)cbi.Value;
+            if (item.fValue == General.type.INVALID_VALUE)
+                v = item.ID;
             else
-                v = unit.fValue;
+                v = item.fValue;
             // The span is upper minus lower, so Min must be set first. E.g. lower -50 and upper
             // 150 give span 200, labels every 20 and the midline at 50.
             axis.Span = v - axis.Min;
