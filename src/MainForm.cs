@@ -506,7 +506,7 @@ namespace RENRITIA
 		/// </summary>
 		public void UpdateLoggerTitle(int ch, string sType)
 		{
-			this.dgvLoger.Columns[3 + ch].HeaderText = "CH" + (ch + 1).ToString() + "[" + sType + "]";
+			this.dgvLoger.Columns[3 + ch].HeaderText = G.dgvLogger_Ch + (ch + 1).ToString() + "[" + sType + "]";
 		}
 
 		private void UpdateData(double[] fValueArray)
