@@ -10,7 +10,7 @@ namespace RENRITIA {
         private MainForm m_parentContainer;
         int m_ch;
         private LabelX lblCh;
-        private LabelX lblType;
+        private LabelX lblName;
         private TextBox txtChName;
         private ButtonX btnCancel;
         private ButtonX btnOK;
@@ -94,7 +94,7 @@ namespace RENRITIA {
 
         private void InitializeComponent() {
             lblCh = new LabelX();
-            lblType = new LabelX();
+            lblName = new LabelX();
             txtChName = new TextBox();
             btnCancel = new ButtonX();
             btnOK = new ButtonX();
@@ -111,15 +111,15 @@ namespace RENRITIA {
             lblCh.TabIndex = 5;
             lblCh.Text = "CH1";
 
-            lblType.AutoSize = true;
-            lblType.BackgroundStyle.CornerType = eCornerType.Square;
-            lblType.Font = new Font("微软雅黑", 10.5F, FontStyle.Regular, GraphicsUnit.Point, 134);
-            lblType.Location = new Point(45, 104);
-            lblType.Name = "lblType";
-            lblType.Size = new Size(102, 43);
-            lblType.Style = eDotNetBarStyle.StyleManagerControlled;
-            lblType.TabIndex = 6;
-            lblType.Text = "Name:";
+            lblName.AutoSize = true;
+            lblName.BackgroundStyle.CornerType = eCornerType.Square;
+            lblName.Font = new Font("微软雅黑", 10.5F, FontStyle.Regular, GraphicsUnit.Point, 134);
+            lblName.Location = new Point(45, 104);
+            lblName.Name = "lblName";
+            lblName.Size = new Size(102, 43);
+            lblName.Style = eDotNetBarStyle.StyleManagerControlled;
+            lblName.TabIndex = 6;
+            lblName.Text = "Name:";
 
             txtChName.Font = new Font("微软雅黑", 10.5F, FontStyle.Regular, GraphicsUnit.Point, 134);
             txtChName.Location = new Point(165, 103);
@@ -157,7 +157,7 @@ namespace RENRITIA {
             Controls.Add(btnCancel);
             Controls.Add(btnOK);
             Controls.Add(txtChName);
-            Controls.Add(lblType);
+            Controls.Add(lblName);
             Controls.Add(lblCh);
             FormBorderStyle = FormBorderStyle.FixedSingle;
             MaximizeBox = false;
