@@ -524,16 +524,16 @@ namespace RENRITIA
 			// The array is stored by reference, so later changes to it by the caller would show up
 			// in the log.
 			this.g_tBuffer[this.g_nBufferPtr].m_fValue = fValueArray;
-			string text = "_[" + System.IO.Path.GetFileName(this.g_sFilePath) + "] @";
+			string sTip = "_[" + Path.GetFileName(this.g_sFilePath) + "] @";
 			if (this.CSVFile_WriteLine(fValueArray))
 			{
-				text += this.lblRunningTime.Text;
-				this.PrintTip(text, Color.White, 0);
+				sTip += this.lblRunningTime.Text;
+				this.PrintTip(sTip, Color.White, 0);
 			}
 			else
 			{
-				text += "File Error!";
-				this.PrintTip(text, Color.Red, 0);
+				sTip += "File Error!";
+				this.PrintTip(sTip, Color.Red, 0);
 			}
 			// Plotting and adding the row are deferred by 100 ms so the CSV write and the tip are
 			// not held up by drawing.
@@ -564,10 +564,10 @@ namespace RENRITIA
 		/// </summary>
 		private string FormatResult(int ch, double fValue)
 		{
-			string text = null;
+			string sType = null;
 			if (this.m_sTypeList.Count > 0)
 			{
-				text = this.m_sTypeList[ch];
+				sType = this.m_sTypeList[ch];
 			}
 			else
 			{
@@ -580,23 +580,23 @@ namespace RENRITIA
 			{
 				return "OPEN";
 			}
-			else if (string.Compare(text, "10mV", false) == 0)
+			else if (string.Compare(sType, "10mV", false) == 0)
 			{
 				return fValue.ToString("f3");
 			}
-			else if (string.Compare(text, "100mV", false) == 0)
+			else if (string.Compare(sType, "100mV", false) == 0)
 			{
 				return fValue.ToString("f2");
 			}
-			else if (string.Compare(text, "1V", false) == 0)
+			else if (string.Compare(sType, "1V", false) == 0)
 			{
 				return fValue.ToString("f4");
 			}
-			else if (string.Compare(text, "10V", false) == 0)
+			else if (string.Compare(sType, "10V", false) == 0)
 			{
 				return fValue.ToString("f3");
 			}
-			else if (string.Compare(text, "100V", false) == 0)
+			else if (string.Compare(sType, "100V", false) == 0)
 			{
 				return fValue.ToString("f2");
 			}
@@ -916,15 +916,15 @@ namespace RENRITIA
 		/// </summary>
 		private bool CSVFile_WriteLine(double[] fValueArray)
 		{
-			string[] array = new string[fValueArray.Length + 3];
-			array[0] = this.g_nBufferPtr.ToString();
-			array[1] = C.ElapsedTime(this.g_nBufferPtr * this.g_Config.Rate);
-			array[2] = this.lblRunningTime.Text;
+			string[] sFields = new string[fValueArray.Length + 3];
+			sFields[0] = this.g_nBufferPtr.ToString();
+			sFields[1] = C.ElapsedTime(this.g_nBufferPtr * this.g_Config.Rate);
+			sFields[2] = this.lblRunningTime.Text;
 			for (int i = 0; i < fValueArray.Length; i++)
 			{
-				array[i + 3] = this.FormatResult(i, fValueArray[i]);
+				sFields[i + 3] = this.FormatResult(i, fValueArray[i]);
 			}
-			return this.CSVFile_Write(array);
+			return this.CSVFile_Write(sFields);
 		}
 
 		private bool CSVFile_Write(params string[] sFields)
@@ -949,7 +949,7 @@ namespace RENRITIA
 		/// </summary>
 		private void ImportFile(string sFile)
 		{
-			string[] array = { MainForm.FILE_FILENAME, MainForm.FILE_IDN, MainForm.FILE_TRIGGER_TIME, MainForm.FILE_CHANNELS, MainForm.FILE_TYPE, MainForm.FILE_UNIT, MainForm.FILE_INTERVAL, MainForm.FILE_NO };
+			string[] sHeads = { MainForm.FILE_FILENAME, MainForm.FILE_IDN, MainForm.FILE_TRIGGER_TIME, MainForm.FILE_CHANNELS, MainForm.FILE_TYPE, MainForm.FILE_UNIT, MainForm.FILE_INTERVAL, MainForm.FILE_NO };
 			DataBuffer[] tBuffer = new DataBuffer[G.TOTAL_BUFFER];
 			string[][] sFields;
 			int nChannels;
@@ -957,23 +957,23 @@ namespace RENRITIA
 			try
 			{
 				sFields = File.ReadAllLines(sFile).Select(s => s.Split(',')).ToArray();
-				for (int i = 0; i < array.Length; i++)
+				for (int i = 0; i < sHeads.Length; i++)
 				{
-					if (sFields[i][0] != array[i])
+					if (sFields[i][0] != sHeads[i])
 					{
 						throw new FormatException();
 					}
 				}
 				double fOAZero = C.ToOATime(sFields[2][1]);
 				nChannels = int.Parse(sFields[3][1]);
-				nRows = sFields.Length - array.Length;
+				nRows = sFields.Length - sHeads.Length;
 				if (nChannels < 1 || nChannels > G.MAX_CHANNELS || (sFields[4].Length != 2 && sFields[4].Length != nChannels + 1))
 				{
 					throw new FormatException();
 				}
 				for (int i = 0; i < nRows; i++)
 				{
-					string[] sa = sFields[array.Length + i];
+					string[] sa = sFields[sHeads.Length + i];
 					if (sa.Length != nChannels + 3)
 					{
 						throw new FormatException();
@@ -1033,16 +1033,16 @@ namespace RENRITIA
 		/// </summary>
 		private void GridResult_CellDoubleClick(object sender, DataGridViewCellEventArgs e)
 		{
-			int num = this.GetGridChannel(e.ColumnIndex, e.RowIndex);
-			if (num == -1)
+			int nCh = this.GetGridChannel(e.ColumnIndex, e.RowIndex);
+			if (nCh == -1)
 			{
 				return;
 			}
 			string name = this.gridResult.Columns[e.ColumnIndex].Name;
-			Color color = ColorTranslator.FromWin32(this.g_Config.ChannelColor[num]);
+			Color color = ColorTranslator.FromWin32(this.g_Config.ChannelColor[nCh]);
 			if (name.StartsWith("name"))
 			{
-				new ModifyName(this, num, color).ShowDialog(this);
+				new ModifyName(this, nCh, color).ShowDialog(this);
 			}
 			else if (name.StartsWith("ch"))
 			{
@@ -1050,44 +1050,44 @@ namespace RENRITIA
 				colorDialog.Color = color;
 				if (colorDialog.ShowDialog(this) == DialogResult.OK)
 				{
-					this.g_Config.ChannelColor[num] = ColorTranslator.ToWin32(colorDialog.Color);
+					this.g_Config.ChannelColor[nCh] = ColorTranslator.ToWin32(colorDialog.Color);
 					string sGroup = name.Substring(2);
-					foreach (string text in new[] { "ch", "name", "type", "result" })
+					foreach (string sColumn in new[] { "ch", "name", "type", "result" })
 					{
-						this.gridResult[text + sGroup, e.RowIndex].Style.ForeColor = colorDialog.Color;
+						this.gridResult[sColumn + sGroup, e.RowIndex].Style.ForeColor = colorDialog.Color;
 					}
-					this.Plot_SetColor(num, this.g_Config.ChannelColor[num]);
+					this.Plot_SetColor(nCh, this.g_Config.ChannelColor[nCh]);
 				}
 			}
 			else if (name.StartsWith("type"))
 			{
-				new ModifyType(this, num, color).ShowDialog(this);
+				new ModifyType(this, nCh, color).ShowDialog(this);
 			}
 			else if (name.StartsWith("result"))
 			{
-				if (this.g_FormChannel[num] == null)
+				if (this.g_FormChannel[nCh] == null)
 				{
-					this.g_FormChannel[num] = new FormChannel(this, num, color);
+					this.g_FormChannel[nCh] = new FormChannel(this, nCh, color);
 				}
-				this.g_FormChannel[num].Show();
+				this.g_FormChannel[nCh].Show();
 			}
 		}
 
 		private void GridResult_CellContentClick(object sender, DataGridViewCellEventArgs e)
 		{
-			int num = this.GetGridChannel(e.ColumnIndex, e.RowIndex);
-			if (num != -1 && this.gridResult.Columns[e.ColumnIndex].Name.StartsWith("en"))
+			int nCh = this.GetGridChannel(e.ColumnIndex, e.RowIndex);
+			if (nCh != -1 && this.gridResult.Columns[e.ColumnIndex].Name.StartsWith("en"))
 			{
-				this.Plot_ShowChannel(num, (bool)this.gridResult[e.ColumnIndex, e.RowIndex].EditedFormattedValue);
+				this.Plot_ShowChannel(nCh, (bool)this.gridResult[e.ColumnIndex, e.RowIndex].EditedFormattedValue);
 			}
 		}
 
 		private void GridResult_CellClick(object sender, DataGridViewCellEventArgs e)
 		{
-			int num = this.GetGridChannel(e.ColumnIndex, e.RowIndex);
-			if (num != -1)
+			int nCh = this.GetGridChannel(e.ColumnIndex, e.RowIndex);
+			if (nCh != -1)
 			{
-				this.Plot_SetSelectLineWidth(num);
+				this.Plot_SetSelectLineWidth(nCh);
 			}
 		}
 
